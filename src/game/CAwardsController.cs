@@ -59,7 +59,7 @@ namespace game
             });
             // The None type is rejected here because those awards are granted through
             // ReceiveAward.
-            if (awards.Count == 0 || collectableType == AwardCollectableType.None)
+            if (awards.Count == 0 || collectableType == AwardCollectableType.NONE)
             {
                 Debug.LogError("Award of collectable type " + collectableType + " is not found");
                 return;
@@ -94,7 +94,7 @@ namespace game
             {
                 return a.Type == awardType;
             });
-            if (award == null || award.CollectableType != AwardCollectableType.None)
+            if (award == null || award.CollectableType != AwardCollectableType.NONE)
             {
                 Debug.LogError("Award of type " + awardType + " is not found or has CollectableType set");
                 return;
@@ -135,13 +135,13 @@ namespace game
             // completed.
             var isProfileAwardCompleted = _profileManager.GetProperty(awardModel.NameKey) == 1;
             awardModel.IsComplete = isProfileAwardCompleted;
-            if (awardModel.IsComplete && awardInfo.AwardCollectableType != AwardCollectableType.None)
+            if (awardModel.IsComplete && awardInfo.AwardCollectableType != AwardCollectableType.NONE)
             {
                 // Completed collectable awards show the full required amount whatever count is
                 // saved.
                 awardModel.CurrentCollectedAmount = awardModel.RequiredCollectedAmount;
             }
-            else if (awardInfo.AwardCollectableType != AwardCollectableType.None)
+            else if (awardInfo.AwardCollectableType != AwardCollectableType.NONE)
             {
                 awardModel.CurrentCollectedAmount = _profileManager.GetProperty(awardModel.CollectableKey);
             }

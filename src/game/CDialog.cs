@@ -113,7 +113,7 @@ namespace game
 				return;
 			}
 			var txt = _isLeftActive ? _textRight : _textLeft;
-			txt.text = text;
+			txt.text = TextCuter(text);
 			/*strings keys start from _1 instead of _0 which	
 				used be used to store string sprite*/
 			if (_currentString <= _charactersSprites.Length)

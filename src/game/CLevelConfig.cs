@@ -25,7 +25,7 @@ namespace game
         public float[] LevelTimings 
         { 
             get {
-                var coeff = GameController.Instance.GetProfileManager().CurrentProfileDifficulty == E_Difficulty.Easy ? 1.1f : 1f;
+                var coeff = GameController.Instance.GetProfileManager().CurrentProfileDifficulty == DIFFICULTY_NAMES.EASY ? 1.1f : 1f;
                 float[] result = { timing.bronzeTime * coeff, timing.silverTime * coeff, timing.goldTime * coeff };
                 return result;
             }

@@ -135,9 +135,9 @@ namespace game
 		public void AddRandomRes(Vector3 pos)
 		{
 			int[] values = { 0, 1, 2, 3 };
-			// Random.Range with ints excludes the upper bound, so values.Length-1 picks only
-			// indices 0..2 and the last entry is never chosen.
-			int ind = Random.Range(0, values.Length-1);
+			// Random.Range with ints excludes the upper bound, so values.Length picks any of
+			// the four entries.
+			int ind = Random.Range(0, values.Length);
 			Sprite res = ResourceList.BaseResources[values[ind]];
 			// Random.Range(0, 6) gives 0..5, so count is one of 20, 25, 30, 35, 40 or 45.
 			int count = Random.Range(0, 6) * 5 + 20;

@@ -237,8 +237,7 @@ namespace game
         IEnumerator SKILL_ADD_WORKER()
         {
             CWorker worker = CUnitController.Instance.MagickWorkerSetActive();
-            // Worker duration comes from SkillActiveTime slot 5. SKILL_MORE_RES and
-            // SKILL_FAST_RES_GENERATE both read slot 4.
+            // Worker duration comes from SkillActiveTime slot 5.
             yield return new WaitForSeconds(SkillActiveTime[5]);
             worker.isInactive = true;
         }
@@ -289,7 +288,7 @@ namespace game
             foreach (var buildingRes in buildingsRes)
                 buildingRes.ChangeGenerateTime(addCount);
 
-            yield return new WaitForSeconds(SkillActiveTime[4]);
+            yield return new WaitForSeconds(SkillActiveTime[2]);
 
             foreach (var buildingRes in buildingsRes)
                 buildingRes.ChangeGenerateTime(-addCount);

@@ -18,6 +18,7 @@ namespace game {
 		E_RATATOSK,
 		E_RATATOSK_GOLD,
 		E_EIKTHYRNIR,
-		E_NANUK
+		E_NANUK,
+		E_NONE
 	}
 }

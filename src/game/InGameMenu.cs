@@ -42,7 +42,7 @@ namespace game
             else if (buttonName == "Restart")
                 _sceneManager.ReplayLevel();
             else 
-                _sceneManager.MoveToScene(buttonName);
+                _sceneManager.MoveToScene(buttonName, false);
         }
 
         /// <summary>

@@ -53,10 +53,10 @@ namespace game
             if (_direction.sqrMagnitude <= float.Epsilon)
                 return;
 
-            // Speed grows more negative by 10 each frame with no floor, so velocity points against
-            // the direction and its size keeps increasing; the Min cap never applies.
+            // Speed grows more negative by 10 each frame down to -100, so velocity points against
+            // the direction and its size is capped at 100.
             _speed -= 10;
-            _speed = Mathf.Min(_speed, 100);
+            _speed = Mathf.Clamp(_speed, -100, 100);
 
             _selfScroll.velocity = _speed * _direction;
         }

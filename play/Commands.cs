@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+namespace Play
+{
+    /// <summary>
+    /// The host's part of Unity: starts the engine with the scenes, then runs one command a line
+    /// (wait, click, rclick, hover, unhover, key, show, scene, quit) and returns what it printed.
+    /// </summary>
+    public static class Host
+    {
+        private static StringWriter _out;
+        private static bool _quit;
+
+        /// <summary>True after quit or Application.Quit.</summary>
+        public static bool Done => _quit || EngineHost.QuitRequested;
+
+        /// <summary>Resets the engine, applies --seed N and --data DIR, loads firstScene; returns the commands file named, if any.</summary>
+        public static string Start(string[] args, string firstScene = "LogoScene")
+        {
+            string file = null, data = null;
+            int? seed = null;
+            for (var i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--seed" && i + 1 < args.Length)
+                    seed = int.Parse(args[++i], CultureInfo.InvariantCulture);
+                else if (args[i] == "--data" && i + 1 < args.Length)
+                    data = args[++i];
+                else
+                    file = args[i];
+            }
+            EngineHost.Reset();
+            _quit = false;
+            if (data != null)
+                Application.persistentDataPath = Path.GetFullPath(data);
+            if (seed.HasValue)
+                UnityEngine.Random.InitState(seed.Value);
+            EngineHost.BeforeUpdate = null;
+            Scenes.RegisterAll();
+            SceneManager.LoadScene(firstScene);
+            EngineHost.Frame();
+            return file;
+        }
+
+        /// <summary>Runs one command line and returns what it printed.</summary>
+        public static string Do(string line)
+        {
+            _out = new StringWriter();
+            var hash = line.IndexOf('#');
+            line = (hash >= 0 ? line.Substring(0, hash) : line).Trim();
+            if (line.Length == 0)
+                return "";
+            var space = line.IndexOf(' ');
+            var cmd = space < 0 ? line : line.Substring(0, space);
+            var arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+            try
+            {
+                Run(cmd, arg);
+            }
+            catch (Exception e)
+            {
+                Error(e.GetType().Name + ": " + e.Message);
+            }
+            return _out.ToString();
+        }
+
+        private static void Run(string cmd, string arg)
+        {
+            switch (cmd)
+            {
+                case "wait":
+                    EngineHost.Run(float.Parse(arg, CultureInfo.InvariantCulture));
+                    return;
+                case "key":
+                    Key(arg);
+                    return;
+                case "show":
+                    Show(arg);
+                    return;
+                case "scene":
+                    SceneManager.LoadScene(arg);
+                    EngineHost.Frame();
+                    return;
+                case "quit":
+                    _quit = true;
+                    return;
+                case "click":
+                case "rclick":
+                case "hover":
+                case "unhover":
+                    var go = Find(arg);
+                    if (go == null)
+                        Error("no object " + arg);
+                    else if (!go.activeInHierarchy)
+                        Error(arg + " is not active");
+                    else
+                        Pointer(cmd, go);
+                    return;
+                default:
+                    Error("unknown command " + cmd);
+                    return;
+            }
+        }
+
+        private static void Error(string text)
+        {
+            _out.WriteLine("error: " + text);
+        }
+
+        private static void Pointer(string cmd, GameObject go)
+        {
+            var data = new PointerEventData(EventSystem.current);
+            if (cmd == "click")
+            {
+                EventSystem.current.SetSelectedGameObject(go);
+                var button = go.GetComponent<Button>();
+                var toggle = go.GetComponent<Toggle>();
+                var handlers = Own<IPointerClickHandler>(go);
+                if (button != null || toggle != null)
+                {
+                    var selectable = (Selectable)button ?? toggle;
+                    if (!selectable.interactable)
+                        _out.WriteLine(go.name + " is not interactable");
+                    else if (button != null)
+                        button.onClick.Invoke();
+                    else
+                        toggle.isOn = !toggle.isOn;
+                }
+                else if (handlers.Length > 0)
+                {
+                    foreach (var h in handlers)
+                        h.OnPointerClick(data);
+                }
+                else
+                {
+                    go.SendMessage("OnMouseDown");
+                    go.SendMessage("OnMouseUp");
+                }
+            }
+            else if (cmd == "rclick")
+            {
+                // The button goes down one frame and comes up the next, while the pointer is over go.
+                Input.SetMouseButton(1, true);
+                EngineHost.Frame();
+                Input.SetMouseButton(1, false);
+                EngineHost.BeforeUpdate = () => { if (go) go.SendMessage("OnMouseOver"); };
+                EngineHost.Frame();
+                EngineHost.BeforeUpdate = null;
+                return;
+            }
+            else if (cmd == "hover")
+            {
+                var enter = Own<IPointerEnterHandler>(go);
+                foreach (var h in enter)
+                    h.OnPointerEnter(data);
+                if (enter.Length == 0)
+                    go.SendMessage("OnMouseEnter");
+            }
+            else
+            {
+                var exit = Own<IPointerExitHandler>(go);
+                foreach (var h in exit)
+                    h.OnPointerExit(data);
+                if (exit.Length == 0)
+                    go.SendMessage("OnMouseExit");
+            }
+            EngineHost.Frame();
+        }
+
+        /// <summary>Presses keys (NAME or NAME+NAME) for a frame and releases them the next; Alt+Return toggles fullscreen as the player does.</summary>
+        private static void Key(string arg)
+        {
+            var keys = arg.Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k.Trim(), true)).ToList();
+            foreach (var k in keys)
+                Input.SetKey(k, true);
+            if (keys.Contains(KeyCode.Return) && (keys.Contains(KeyCode.LeftAlt) || keys.Contains(KeyCode.RightAlt)))
+                Screen.fullScreen = !Screen.fullScreen;
+            EngineHost.Frame();
+            foreach (var k in keys)
+                Input.SetKey(k, false);
+            EngineHost.Frame();
+        }
+
+        // The components of type T on go itself.
+        private static T[] Own<T>(GameObject go) => go.GetComponentsInChildren<T>(true).Where(c => ((Component)(object)c).gameObject == go).ToArray();
+
+        /// <summary>The roots of the active scene, then those kept across scenes.</summary>
+        private static IEnumerable<GameObject> Roots()
+        {
+            return SceneManager.GetActiveScene().GetRootGameObjects().Concat(EngineHost.DontDestroyOnLoadRoots);
+        }
+
+        /// <summary>A path from a root, or from an object of that name anywhere; active objects first.</summary>
+        public static GameObject Find(string path)
+        {
+            var parts = path.Split(new[] { '/' }, 2);
+            GameObject inactive = null;
+            foreach (var root in Roots())
+            {
+                foreach (var t in root.GetComponentsInChildren<Transform>(true))
+                {
+                    if (t.name != parts[0])
+                        continue;
+                    var found = parts.Length == 1 ? t : t.Find(parts[1]);
+                    if (found == null)
+                        continue;
+                    if (found.gameObject.activeInHierarchy)
+                        return found.gameObject;
+                    inactive = inactive ?? found.gameObject;
+                }
+            }
+            return inactive;
+        }
+
+        private static void Show(string arg)
+        {
+            _out.WriteLine("scene " + SceneManager.GetActiveScene().name);
+            IEnumerable<GameObject> tops = SceneManager.GetActiveScene().GetRootGameObjects();
+            if (arg.Length > 0)
+            {
+                var go = Find(arg);
+                if (go == null)
+                {
+                    Error("no object " + arg);
+                    return;
+                }
+                tops = new[] { go };
+            }
+            foreach (var top in tops)
+                foreach (var t in top.GetComponentsInChildren<Transform>())
+                    _out.WriteLine(Describe(t.gameObject));
+        }
+
+        // A sprite loaded from a file has no name: its size stands in.
+        private static string SpriteName(Sprite sprite) => sprite == null ? "none"
+            : sprite.name.Length > 0 ? sprite.name : "(" + F(sprite.rect.width) + "x" + F(sprite.rect.height) + ")";
+
+        private static string F(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
+
+        /// <summary>An object's path, its position when not under a Canvas, and what it shows.</summary>
+        public static string Describe(GameObject go)
+        {
+            var path = go.name;
+            for (var p = go.transform.parent; p != null; p = p.parent)
+                path = p.name + "/" + path;
+            var s = new System.Text.StringBuilder(path);
+            var canvas = false;
+            for (var p = go.transform; p != null && !canvas; p = p.parent)
+                canvas = p.GetComponent<Canvas>() != null;
+            if (!canvas)
+            {
+                var pos = go.transform.position;
+                s.Append(" (" + F(pos.x) + ", " + F(pos.y) + ", " + F(pos.z) + ")");
+            }
+            var text = go.GetComponent<Text>();
+            if (text != null && text.enabled)
+                s.Append(" text=\"" + text.text.Replace("\n", "\\n") + "\"");
+            var image = go.GetComponent<Image>();
+            if (image != null && image.enabled)
+            {
+                s.Append(" image=" + SpriteName(image.sprite));
+                if (image.fillAmount < 1)
+                    s.Append(" fill=" + F(image.fillAmount));
+            }
+            var graphic = go.GetComponent<Graphic>();
+            if (graphic != null && graphic.enabled && graphic.color.a < 1)
+                s.Append(" alpha=" + F(graphic.color.a));
+            var sr = go.GetComponent<SpriteRenderer>();
+            if (sr != null && sr.enabled)
+                s.Append(" sprite=" + SpriteName(sr.sprite));
+            var toggle = go.GetComponent<Toggle>();
+            if (toggle != null)
+                s.Append(" isOn=" + (toggle.isOn ? "true" : "false"));
+            var selectable = go.GetComponent<Selectable>();
+            if (selectable != null && !selectable.interactable)
+                s.Append(" (not interactable)");
+            return s.ToString();
+        }
+    }
+}

@@ -1,0 +1,126 @@
+// Stand-in for the Unity engine: the animator and particle system keep their state and animate nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class RuntimeAnimatorController : Object
+    {
+    }
+
+    public class Avatar : Object
+    {
+    }
+
+    public struct AnimatorStateInfo
+    {
+        public int shortNameHash { get; internal set; }
+        public float length { get; internal set; }
+
+        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
+    }
+
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+        {
+        }
+    }
+
+    // Keeps parameters and the state last played; states exist once the host adds them (AddState).
+    public class Animator : Behaviour
+    {
+        [Serializable]
+        private class State
+        {
+            public string name;
+            public float length;
+            public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+        }
+
+        private List<State> _states = new List<State>();
+        private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
+        private int? _played;
+
+        public float speed { get; set; } = 1f;
+        public Avatar avatar { get; set; }
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        // Stable across runs (FNV-1a), as the engine's hash is.
+        public static int StringToHash(string name)
+        {
+            var hash = 2166136261u;
+            foreach (var c in name)
+                hash = (hash ^ c) * 16777619u;
+            return (int)hash;
+        }
+
+        // Host only: gives the animator a state (the first one is where it starts) and the behaviours on it.
+        public void AddState(string name, float length = 1f, params StateMachineBehaviour[] behaviours) =>
+            _states.Add(new State { name = name, length = length, behaviours = new List<StateMachineBehaviour>(behaviours) });
+
+        private State Find(int hash) => _states.Find(s => StringToHash(s.name) == hash);
+        private int CurrentHash => _played ?? (_states.Count > 0 ? StringToHash(_states[0].name) : 0);
+
+        public bool HasState(int layerIndex, int stateID) => Find(stateID) != null;
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
+            new AnimatorStateInfo { shortNameHash = CurrentHash, length = Find(CurrentHash)?.length ?? 0f };
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
+            Play(StringToHash(stateName), layer, normalizedTime);
+
+        // Records the state; the behaviours of the state left and the state entered are told.
+        public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            if (stateNameHash == CurrentHash && _played != null && float.IsNegativeInfinity(normalizedTime))
+                return;
+            var previous = Find(CurrentHash);
+            foreach (var b in previous?.behaviours.ToArray() ?? new StateMachineBehaviour[0])
+                b.OnStateExit(this, GetCurrentAnimatorStateInfo(0), 0);
+            _played = stateNameHash;
+            foreach (var b in Find(stateNameHash)?.behaviours.ToArray() ?? new StateMachineBehaviour[0])
+                b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
+        }
+
+        private T Get<T>(int id) => _parameters.TryGetValue(id, out var v) && v is T t ? t : default;
+
+        public void SetBool(string name, bool value) => _parameters[StringToHash(name)] = value;
+        public bool GetBool(string name) => Get<bool>(StringToHash(name));
+        public void SetFloat(int id, float value) => _parameters[id] = value;
+        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
+        public float GetFloat(string name) => Get<float>(StringToHash(name));
+        public void SetInteger(string name, int value) => _parameters[StringToHash(name)] = value;
+        public int GetInteger(string name) => Get<int>(StringToHash(name));
+        public void SetTrigger(int id) => _parameters[id] = true;
+        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+    }
+
+    public class ParticleSystem : Component
+    {
+        public struct ShapeModule
+        {
+            private readonly ParticleSystem _system;
+
+            internal ShapeModule(ParticleSystem system) => _system = system;
+
+            public float radius { get => _system._radius; set => _system._radius = value; }
+        }
+
+        private float _radius = 1f;
+
+        public bool isPlaying { get; private set; }
+        public ShapeModule shape => new ShapeModule(this);
+
+        public void Play() => isPlaying = true;
+        public void Stop() => isPlaying = false;
+    }
+}
