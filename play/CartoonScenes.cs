@@ -42,7 +42,7 @@ namespace Play
             part1.NextCartoon = part2;
             part2.gameObject.SetActive(false);
             Build.Text("Text", canvas, "", new Vector2(0, -450));
-            Build.Button("SkipButton", canvas, part1, "Skip", null, MapScenes.Text("skip"));
+            Build.Button("SkipButton", canvas, part1, "Skip", null, "Skip");
         }
 
         private static CCartoonScene Part(string name, Transform parent, string key, int from, int count)
@@ -66,7 +66,7 @@ namespace Play
             Build.EventSystem();
             var canvas = Build.Canvas("AllCartoonCanvas").transform;
             var panel = Build.Image("Cartoons", canvas, "all_cartoon_bg").transform;
-            Build.Text("Title", panel, MapScenes.Text("all_cartoon_title"), new Vector2(0, 450));
+            Build.Text("Title", panel, "Cartoons", new Vector2(0, 450));
             var x = -300f;
             foreach (var cartoon in Cartoons)
             {

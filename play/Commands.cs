@@ -119,30 +119,35 @@ namespace Play
             var data = new PointerEventData(EventSystem.current);
             if (cmd == "click")
             {
+                // The left button goes down one frame and comes up the next, where the release clicks
+                // the nearest object up the hierarchy that takes clicks, as the event system does; a
+                // last frame then shows what the click did (a scene it loads, for one).
                 EventSystem.current.SetSelectedGameObject(go);
-                var button = go.GetComponent<Button>();
-                var toggle = go.GetComponent<Toggle>();
-                var handlers = Own<IPointerClickHandler>(go);
-                if (button != null || toggle != null)
+                var target = go;
+                while (target.transform.parent != null && target.GetComponent<Selectable>() == null && Own<IPointerClickHandler>(target).Length == 0)
+                    target = target.transform.parent.gameObject;
+                var selectable = target.GetComponent<Selectable>();
+                var handlers = Own<IPointerClickHandler>(target);
+                var ui = handlers.Length > 0 || selectable is Button || selectable is Toggle;
+                Input.SetMouseButton(0, true);
+                FrameWith(() => { if (!ui && go) go.SendMessage("OnMouseDown"); });
+                Input.SetMouseButton(0, false);
+                FrameWith(() =>
                 {
-                    var selectable = (Selectable)button ?? toggle;
-                    if (!selectable.interactable)
-                        _out.WriteLine(go.name + " is not interactable");
-                    else if (button != null)
+                    if (!ui)
+                    {
+                        if (go)
+                            go.SendMessage("OnMouseUp");
+                    }
+                    else if (selectable != null && !selectable.interactable && handlers.Length == 0)
+                        _out.WriteLine(target.name + " is not interactable");
+                    else if (selectable is Button button && button.interactable)
                         button.onClick.Invoke();
-                    else
+                    else if (selectable is Toggle toggle && toggle.interactable)
                         toggle.isOn = !toggle.isOn;
-                }
-                else if (handlers.Length > 0)
-                {
                     foreach (var h in handlers)
                         h.OnPointerClick(data);
-                }
-                else
-                {
-                    go.SendMessage("OnMouseDown");
-                    go.SendMessage("OnMouseUp");
-                }
+                });
             }
             else if (cmd == "rclick")
             {
@@ -150,10 +155,7 @@ namespace Play
                 Input.SetMouseButton(1, true);
                 EngineHost.Frame();
                 Input.SetMouseButton(1, false);
-                EngineHost.BeforeUpdate = () => { if (go) go.SendMessage("OnMouseOver"); };
-                EngineHost.Frame();
-                EngineHost.BeforeUpdate = null;
-                return;
+                FrameWith(() => { if (go) go.SendMessage("OnMouseOver"); });
             }
             else if (cmd == "hover")
             {
@@ -172,6 +174,20 @@ namespace Play
                     go.SendMessage("OnMouseExit");
             }
             EngineHost.Frame();
+        }
+
+        // One frame in which before runs where the engine sends mouse events: after input, before Update.
+        private static void FrameWith(Action before)
+        {
+            EngineHost.BeforeUpdate = before;
+            try
+            {
+                EngineHost.Frame();
+            }
+            finally
+            {
+                EngineHost.BeforeUpdate = null;
+            }
         }
 
         /// <summary>Presses keys (NAME or NAME+NAME) for a frame and releases them the next; Alt+Return toggles fullscreen as the player does.</summary>

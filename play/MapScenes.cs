@@ -53,7 +53,7 @@ namespace Play
             {
                 var ce = Build.Image("CE_Content", map, "ce_badge", new Vector2(700, 400));
                 ce.gameObject.AddComponent<DisableIfNotCE>();
-                Build.Text("Text", ce.transform, Text("map_ce_content"));
+                Build.Text("Text", ce.transform, "Collector's content");
                 Build.Image("ce_music_box", map, "ce_music_box", new Vector2(700, 300)).gameObject.AddComponent<DisableIfNotCE>();
             }
             BackButton(canvas, map.gameObject);
@@ -86,7 +86,7 @@ namespace Play
             var image = Build.Image("BonusChapterButton", parent, "bonus_chapter", new Vector2(600, 200));
             image.gameObject.AddComponent<Button>();
             var tooltip = Build.Image("BonusChapterRequirementsTooltip", image.transform, "tooltip_bg", new Vector2(0, 80));
-            Build.Text("Text", tooltip.transform, Text("bonus_chapter_requirements"));
+            Build.Text("Text", tooltip.transform, "Finish every level with a medal to open the bonus chapter.");
             tooltip.gameObject.SetActive(false);
             image.gameObject.AddComponent<BonusChapterButton>().BonusChapterRequirementsTooltip = tooltip.gameObject;
         }
@@ -104,13 +104,7 @@ namespace Play
         {
             var controller = canvas.gameObject.AddComponent<PanelCeController>();
             controller.InitialActivePanel = panel;
-            Build.Button("BackButton", canvas, controller, "ToMainMenu", null, Text("back"));
-        }
-
-        /// <summary>A scene text as the scene file holds it, in the game's language.</summary>
-        public static string Text(string key)
-        {
-            return GameController.Instance.GetTextReplaceController().GetTextByKey(key);
+            Build.Button("BackButton", canvas, controller, "ToMainMenu", null, "Back");
         }
     }
 }

@@ -1,10 +1,11 @@
 using System.Collections.Generic;
-using System.Reflection;
+using System.Linq;
 using game;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Xunit;
+using Play;
 
 namespace Tests
 {
@@ -19,12 +20,6 @@ namespace Tests
         private readonly List<CSubObjectiveManual> _subs = new List<CSubObjectiveManual>();
         private readonly List<Toggle> _rows = new List<Toggle>();
         private int _levelCompleted;
-
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .SetValue(target, value);
-        }
 
         /// <summary>Objective 0 has two sub-objectives, objective 1 one; index 5 is unknown.</summary>
         private void BuildLevel()
@@ -51,18 +46,20 @@ namespace Tests
                 new GameObject("result").AddComponent<CLevelResult>().transform.SetParent(level.transform);
                 var bubble = level.AddComponent<CBubble>();
                 bubble.enabled = false;
-                Set(bubble, "bubbleRectTransform", level.transform);
+                Build.Set(bubble, "bubbleRectTransform", level.transform);
                 var levelController = level.AddComponent<CLevelController>();
                 levelController.enabled = false;
                 levelController.DefaultDangerousObjectArrowPrefab = EngineHost.CreatePrefab("arrow");
+                levelController.BaseResources = new[] { "food", "wood", "stone", "gold", "mana" }
+                    .Select(n => Build.Sprite(n + "_res")).ToArray();
                 level.AddComponent<CSkillController>().enabled = false;
                 level.AddComponent<CLevelTiming>();
 
                 var row = EngineHost.CreatePrefab("objective_row").AddComponent<Toggle>();
                 new GameObject("Label").AddComponent<Text>().transform.SetParent(row.transform);
                 var objectives = new GameObject("objectives").AddComponent<CObjectivesController>();
-                Set(objectives, "_objectiveRowPrefab", row);
-                Set(objectives, "_objectivesParent", objectives.transform);
+                Build.Set(objectives, "_objectiveRowPrefab", row);
+                Build.Set(objectives, "_objectivesParent", objectives.transform);
 
                 foreach (var index in new[] { 0, 0, 1, 5 })
                 {

@@ -70,6 +70,8 @@ namespace Tests
             profile.SetCommonProperty("owl_1", 1);
             GameController.Instance.GetAwardsController().ReceiveAward(AwardType.IGLOO);
             // Level 0 (a level started directly) keeps CLevelCheats on; C clears the progress.
+            // Other tests' levels set the static resource slots: back to the game's start value.
+            ResourceList.BaseResources = new Sprite[5];
             EngineHost.Build(() => new GameObject("Cheats").AddComponent<CLevelCheats>().cheatsResources = new Sprite[0]);
             EngineHost.Frame();
             Input.SetKey(KeyCode.C, true);

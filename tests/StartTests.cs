@@ -16,13 +16,13 @@ namespace Tests
         {
             using var h = new PlayHarness();
             var logo = h.Get<Image>("LogoCanvas/Logo");
-            h.Do("wait 0.5");
-            Assert.InRange(logo.color.a, 0.3f, 0.7f);       // fading in (1 s) over the first logo
+            h.Do("wait 1");                                 // Start adds 0.5 s before the first fade-in (1 s)
+            Assert.InRange(logo.color.a, 0.3f, 0.7f);
             Assert.NotNull(logo.sprite);
             h.Do("wait 1.5", "key Space");                  // the first logo is not skippable
             Assert.Equal("LogoScene", h.Scene);
             Assert.True(logo.color.a >= 1);
-            h.Do("wait 2.2");                               // 2 s shown + 2 x 1 s fades = 4 s; now the second logo
+            h.Do("wait 2.2");                               // 2 s shown + 2 x 1 s fades (+0.5 s); now the second logo
             Assert.Equal("LogoScene", h.Scene);
             h.Do("key Space");                              // skippable
             Assert.True(h.WaitScene("LoadingScene", 0.1f));
@@ -38,8 +38,8 @@ namespace Tests
             {
                 using var h = new PlayHarness();
                 var resolution = GameController.Instance.GetScreenResolutionController();
-                h.Do("wait 0.1");
-                resolution.IsCheckWindowHeightCoroutineFinished = false;  // as if the check were still running
+                resolution.StopAllCoroutines();                             // as if the check were still running
+                resolution.IsCheckWindowHeightCoroutineFinished = false;
                 h.Do("wait 1");
                 Assert.Equal("LogoScene", h.Scene);
                 resolution.IsCheckWindowHeightCoroutineFinished = true;
@@ -120,7 +120,7 @@ namespace Tests
         {
             using var h = new PlayHarness("MainMenuScene");
             h.Do("click Difficulty");
-            Assert.Contains("Continue (not interactable)", h.Do("show MainPanel"));
+            Assert.Contains("Continue image=button (not interactable)", h.Do("show MainPanel"));
             Assert.True(h.Get<Toggle>("Normal").isOn);
             h.Do("click Hard", "click Ok");
             Assert.False(h.Find("GameModePanel").activeSelf);

@@ -153,28 +153,6 @@ namespace game
             _musicSource.UnPause();
         }
 
-        /// <summary>
-        /// Called by GameController when the active scene changes: the menu and map scenes play
-        /// their own music and have no ambient sound.
-        /// </summary>
-        public void OnSceneChanged(string sceneName)
-        {
-            if (_config == null)
-            {
-                return;
-            }
-            if (sceneName == "MainMenuScene")
-            {
-                PlayLooped(_musicSource, _config.main_menu);
-                _ambientSource.Stop();
-            }
-            else if (sceneName.StartsWith("MapScene"))
-            {
-                PlayLooped(_musicSource, _config.map);
-                _ambientSource.Stop();
-            }
-        }
-
         private void PlayLooped(AudioSource source, AudioClip clip)
         {
             if (clip == null || (source.clip == clip && source.isPlaying))

@@ -1,6 +1,5 @@
 using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace game
 {
@@ -19,7 +18,6 @@ namespace game
         private CSceneManager _sceneManager;
         private CScreenResolutionController _screenResolutionController;
         private CAwardsController _awardsController;
-        private string _lastSceneName;
 
         public int CurrentLevelNumber { get; set; }
 
@@ -113,18 +111,6 @@ namespace game
         private bool HasBuildFlag(BUILDS_TYPE flag)
         {
             return _config != null && (_config._buildsType & flag) == flag;
-        }
-
-        private void Update()
-        {
-            // The menu and map scenes have no music of their own: it follows the active scene.
-            var sceneName = SceneManager.GetActiveScene().name;
-            if (sceneName == _lastSceneName)
-            {
-                return;
-            }
-            _lastSceneName = sceneName;
-            _soundManager.OnSceneChanged(sceneName);
         }
     }
 }

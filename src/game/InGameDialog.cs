@@ -25,7 +25,7 @@ namespace game
             }
             else
             {
-                _dialog.MainStart(DialogSprites, DialogKey, !CLevelConfig.Instance || CLevelConfig.Instance.dialog_left_first);
+                _dialog.MainStart(DialogSprites, DialogKey, true);
             }
         }
 
@@ -39,7 +39,7 @@ namespace game
             }
             else
             {
-                _dialog.MainStart(DialogSprites, DialogKey, !CLevelConfig.Instance || CLevelConfig.Instance.dialog_left_first);
+                _dialog.MainStart(DialogSprites, DialogKey, true);
             }
         }
 
@@ -48,7 +48,7 @@ namespace game
             if(!_isDelaedStart || Time.timeScale == 0)
                 return;
             _isDelaedStart = false;
-            _dialog.MainStart(DialogSprites, DialogKey, !CLevelConfig.Instance || CLevelConfig.Instance.dialog_left_first);
+            _dialog.MainStart(DialogSprites, DialogKey, true);
         }
     }
 }

@@ -107,9 +107,35 @@ namespace UnityEngine
                 bool engine = t.Assembly == Engine;
                 foreach (var f in t.GetFields(Fields))
                 {
-                    if (engine ? !typeof(Delegate).IsAssignableFrom(f.FieldType) : IsSerialized(f))
+                    if (engine ? !typeof(Delegate).IsAssignableFrom(f.FieldType) && (f.Attributes & FieldAttributes.NotSerialized) == 0 : IsSerialized(f))
                     {
                         f.SetValue(dst, CopyValue(f.GetValue(src), f.GetValue(dst), map, engine));
+                    }
+                }
+            }
+        }
+
+        // As after the engine deserializes: serialized strings, arrays, lists and [Serializable] objects are never null.
+        internal static void FillNulls(object obj, int depth = 0)
+        {
+            for (var t = obj.GetType(); depth < 8 && t != null && t.Assembly != Engine && t.Assembly != typeof(object).Assembly; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(Fields))
+                {
+                    if (!IsSerialized(f) || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsValueType)
+                    {
+                        continue;
+                    }
+                    var value = f.GetValue(obj);
+                    if (value == null)
+                    {
+                        var ft = f.FieldType;
+                        value = ft == typeof(string) ? "" : ft.IsArray ? Array.CreateInstance(ft.GetElementType(), 0) : NewInstance(ft);
+                        f.SetValue(obj, value);
+                    }
+                    if (!(value is string) && !(value is IEnumerable) && !(value is UnityEventBase))
+                    {
+                        FillNulls(value, depth + 1);
                     }
                 }
             }

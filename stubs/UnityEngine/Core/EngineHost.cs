@@ -326,6 +326,10 @@ namespace UnityEngine
         {
             foreach (var c in comps)
             {
+                if (c)
+                {
+                    Cloner.FillNulls(c);
+                }
                 if (c is ISerializationCallbackReceiver r && c)
                 {
                     Guard(r.OnAfterDeserialize);

@@ -21,6 +21,11 @@ namespace UnityEngine
             var options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
             using var doc = JsonDocument.Parse(File.ReadAllText(file), options);
             var asset = (T)Read(doc.RootElement, typeof(T));
+            if (asset != null)
+            {
+                Cloner.FillNulls(asset);
+                (asset as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+            }
             if (asset != null && string.IsNullOrEmpty(asset.name))
             {
                 asset.name = Path.GetFileName(path);
@@ -95,7 +100,10 @@ namespace UnityEngine
                     f.SetValue(obj, Read(p.Value, f.FieldType));
                 }
             }
-            (obj as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+            if (!(obj is Object))
+            {
+                (obj as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+            }
             return obj;
         }
 

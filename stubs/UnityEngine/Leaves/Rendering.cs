@@ -99,7 +99,7 @@ namespace UnityEngine
 
         public Texture mainTexture { get => GetTexture(MainTex); set => SetTexture(MainTex, value); }
 
-        private T Get<T>(int id, T missing) => _values.TryGetValue(id, out var v) ? (T)v : missing;
+        private T Get<T>(int id, T missing) => _values.TryGetValue(id, out var v) && v is T t ? t : missing;
 
         public Color GetColor(int id) => Get(id, Color.white);
         public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
