@@ -41,6 +41,7 @@ namespace Play
             var modeObj = Build.Rect("GameModePanel", canvas, default, new Vector2(600, 400)).gameObject;
             var modePanel = ChildPanel(modeObj, main);
             var mode = modeObj.AddComponent<GameModePanel>();
+            modeObj.AddComponent<ToggleGroup>();
             mode.EasyToggle = ModeToggle("Easy", modeObj.transform, 100);
             mode.NormalToggle = ModeToggle("Normal", modeObj.transform, 0);
             mode.HardToggle = ModeToggle("Hard", modeObj.transform, -100);
@@ -75,6 +76,7 @@ namespace Play
         private static Toggle ModeToggle(string name, Transform parent, float y)
         {
             var t = Build.Toggle<ToggleSpriteSwap>(name, parent);
+            t.group = parent.GetComponent<ToggleGroup>();
             t.StateOnSprite = Build.Sprite("toggle_on");
             t.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, y);
             Build.Text("Label", t.transform, name);

@@ -31,6 +31,7 @@ namespace Tests
         {
             using (var h = Map())
             {
+                Assert.True(Open(h, "Level_1"));            // depends on no level: open to a new player
                 Assert.False(Open(h, "Level_2"));
                 Assert.Contains("Level_2 is not interactable", h.Do("click Level_2"));
             }
@@ -81,7 +82,7 @@ namespace Tests
         [Fact]
         public void ALevelPlaysItsUnseenCartoonFirstThenTheLevel()
         {
-            using var h = Map(true);
+            using var h = Map();
             h.Do("click Level_1");
             Assert.Equal(("LoadingScene", "Cartoon_1", "Cartoon_2"), (h.Scene, Scenes.NextScene, Scenes.AfterLevelCartoonScene));
             Assert.True(h.WaitScene("Cartoon_1"));

@@ -122,7 +122,9 @@ namespace Tests
             h.Do("click Difficulty");
             Assert.Contains("Continue image=button (not interactable)", h.Do("show MainPanel"));
             Assert.True(h.Get<Toggle>("Normal").isOn);
-            h.Do("click Hard", "click Ok");
+            h.Do("click Easy", "click Hard");               // one choice at a time: Easy goes off
+            Assert.False(h.Get<Toggle>("Easy").isOn);
+            h.Do("click Ok");
             Assert.False(h.Find("GameModePanel").activeSelf);
             using var again = h.Restart("MainMenuScene");
             Assert.Equal(DIFFICULTY_NAMES.HARD, GameController.Instance.GetProfileManager().CurrentProfileDifficulty);

@@ -61,10 +61,10 @@ namespace game {
 
       Init();
 
-      // Skipped when this level already has a medal or no unlock level is set (0); otherwise a
-      // medal on that level enables this button.
-      if(MedalType > 0 || UnlockIfLevelComplete == 0) {return;}
-      int levelCompletedMedal = _profileManager.GetLevelMedal(UnlockIfLevelComplete);
+      // Skipped when this level already has a medal; a level with no unlock level set (0) is open
+      // from the start, otherwise a medal on that level enables this button.
+      if(MedalType > 0) {return;}
+      int levelCompletedMedal = UnlockIfLevelComplete == 0 ? 1 : _profileManager.GetLevelMedal(UnlockIfLevelComplete);
 
       if(levelCompletedMedal > 0) {
         Enable();

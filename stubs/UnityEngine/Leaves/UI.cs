@@ -65,6 +65,7 @@ namespace UnityEngine.UI
         }
 
         public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleGroup group;
         private bool _isOn;
 
         public bool isOn
@@ -75,9 +76,18 @@ namespace UnityEngine.UI
                 if (_isOn == value)
                     return;
                 _isOn = value;
+                if (value && group)
+                    foreach (var other in FindObjectsOfType<Toggle>())
+                        if (other != this && other.group == group)
+                            other.isOn = false;
                 onValueChanged.Invoke(value);
             }
         }
+    }
+
+    // The toggles whose group is this one are exclusive: turning one on turns the others off.
+    public class ToggleGroup : UIBehaviour
+    {
     }
 
     public class Dropdown : Selectable
