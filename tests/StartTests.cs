@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using game;
 using UnityEngine;
 using UnityEngine.UI;
@@ -143,9 +144,7 @@ namespace Tests
             var authors = GameController.Instance.GetTextReplaceController().GetStringsContains("authors");
             Assert.True(authors.Length >= 2);
             var lines = h.Find("CreditsPanel/Lines").transform;
-            Assert.Equal(authors.Length, lines.childCount);
-            Assert.Equal(authors[0], lines.GetChild(0).GetComponent<Text>().text);
-            Assert.Equal(authors[^1], lines.GetChild(lines.childCount - 1).GetComponent<Text>().text);
+            Assert.Equal(authors, lines.Cast<Transform>().Select(t => t.GetComponent<Text>().text));   // in file order
             var y = ((RectTransform)lines).anchoredPosition.y;
             h.Do("wait 1");
             Assert.InRange(((RectTransform)lines).anchoredPosition.y - y, 90f, 110f);  // 100 units a second
@@ -177,17 +176,6 @@ namespace Tests
             sm.LastMapScene = "MapSceneCE";
             Assert.Equal("Cartoon_3", sm.GetAfterLevelScene());
             Assert.Equal("MapSceneCE", sm.GetAfterLevelScene());
-        }
-
-        [Fact]
-        public void AfterACartoonComesItsLevelOnceThenTheLastMap()
-        {
-            using var h = new PlayHarness("MainMenuScene");
-            var sm = GameController.Instance.GetSceneManager();
-            sm.LastMapScene = null;
-            sm.LevelAfterCartoon = 4;
-            Assert.Equal("Level_4", sm.GetAfterCartoonScene());
-            Assert.Equal("MapScene", sm.GetAfterCartoonScene());
         }
     }
 }

@@ -36,32 +36,5 @@ namespace Tests
             // A sprite name (CUIinventory's tooltip) has no template and stays as it is.
             Assert.Equal("food_res", texts.GetText("food_res"));
         }
-
-        [Fact]
-        public void CreditsListAuthorsInFileOrder()
-        {
-            Engine.Fresh();
-            CreditsPanel credits = null;
-            EngineHost.Build(() =>
-            {
-                var list = new GameObject("Authors", typeof(RectTransform));
-                credits = new GameObject("Credits").AddComponent<CreditsPanel>();
-                credits.HeaderText = UiText("Header", list);
-                credits.BodyText = UiText("Body", list);
-            });
-            EngineHost.Frame();
-
-            var authors = Engine.Strings().Where(s => s.Key.Contains("authors")).Select(s => s.Text).ToArray();
-            Assert.True(authors.Length > 2);
-            var shown = credits.HeaderText.transform.parent.GetComponentsInChildren<Text>().Select(t => t.text);
-            Assert.Equal(authors, shown);
-        }
-
-        private static Text UiText(string name, GameObject parent)
-        {
-            var text = new GameObject(name, typeof(RectTransform)).AddComponent<Text>();
-            text.transform.SetParent(parent.transform, false);
-            return text;
-        }
     }
 }

@@ -31,7 +31,6 @@ namespace UnityEngine
         private int _kind, _frame;
         private double _due;
         private object _waitOn;
-        internal IEnumerator Root;
         internal bool Done;
 
         private Coroutine() { }
@@ -47,7 +46,7 @@ namespace UnityEngine
                 Debug.LogError($"Coroutine couldn't be started because the the game object '{owner.name}' is inactive!");
                 return null;
             }
-            var c = new Coroutine { _owner = owner, Root = routine };
+            var c = new Coroutine { _owner = owner };
             c._stack.Push(routine);
             owner._coroutines.Add(c);
             _all.Add(c);

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: GameObject (components, activation, lookup by name and tag, SendMessage).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -53,8 +52,6 @@ namespace UnityEngine
             }
             return default;
         }
-
-        public T[] GetComponents<T>() => _components.OfType<T>().ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {

@@ -27,7 +27,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => _down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => _up.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 
         public static void SetKey(KeyCode key, bool pressed)

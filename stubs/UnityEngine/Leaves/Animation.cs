@@ -14,10 +14,7 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        public int shortNameHash { get; internal set; }
         public float length { get; internal set; }
-
-        public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -27,10 +24,6 @@ namespace UnityEngine
         }
 
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
         }
     }
@@ -73,33 +66,25 @@ namespace UnityEngine
         public bool HasState(int layerIndex, int stateID) => Find(stateID) != null;
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            new AnimatorStateInfo { shortNameHash = CurrentHash, length = Find(CurrentHash)?.length ?? 0f };
+            new AnimatorStateInfo { length = Find(CurrentHash)?.length ?? 0f };
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
             Play(StringToHash(stateName), layer, normalizedTime);
 
-        // Records the state; the behaviours of the state left and the state entered are told.
+        // Records the state; the behaviours of the state entered are told.
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             if (stateNameHash == CurrentHash && _played != null && float.IsNegativeInfinity(normalizedTime))
                 return;
-            var previous = Find(CurrentHash);
-            foreach (var b in previous?.behaviours.ToArray() ?? new StateMachineBehaviour[0])
-                b.OnStateExit(this, GetCurrentAnimatorStateInfo(0), 0);
             _played = stateNameHash;
             foreach (var b in Find(stateNameHash)?.behaviours.ToArray() ?? new StateMachineBehaviour[0])
                 b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
         }
 
-        private T Get<T>(int id) => _parameters.TryGetValue(id, out var v) && v is T t ? t : default;
-
         public void SetBool(string name, bool value) => _parameters[StringToHash(name)] = value;
-        public bool GetBool(string name) => Get<bool>(StringToHash(name));
         public void SetFloat(int id, float value) => _parameters[id] = value;
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public float GetFloat(string name) => Get<float>(StringToHash(name));
         public void SetInteger(string name, int value) => _parameters[StringToHash(name)] = value;
-        public int GetInteger(string name) => Get<int>(StringToHash(name));
         public void SetTrigger(int id) => _parameters[id] = true;
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
     }
@@ -117,10 +102,14 @@ namespace UnityEngine
 
         private float _radius = 1f;
 
-        public bool isPlaying { get; private set; }
         public ShapeModule shape => new ShapeModule(this);
 
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play()
+        {
+        }
+
+        public void Stop()
+        {
+        }
     }
 }

@@ -102,11 +102,8 @@ namespace UnityEngine
         private T Get<T>(int id, T missing) => _values.TryGetValue(id, out var v) && v is T t ? t : missing;
 
         public Color GetColor(int id) => Get(id, Color.white);
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
         public void SetColor(int id, Color value) => _values[id] = value;
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public float GetFloat(int id) => Get(id, 0f);
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
         public void SetFloat(int id, float value) => _values[id] = value;
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public Texture GetTexture(int id) => Get<Texture>(id, null);
