@@ -372,18 +372,24 @@ namespace UnityEngine
             }
         }
 
+        // Stops a behaviour's coroutines and sends OnDisable if it was enabled.
+        private static void Stop(MonoBehaviour mb)
+        {
+            mb.StopAllCoroutines();
+            if (mb._enabledState)
+            {
+                mb._enabledState = false;
+                CallMessage(mb, "OnDisable");
+            }
+        }
+
         private static void Deactivate(GameObject go)
         {
             foreach (var c in go._components.ToArray())
             {
                 if (c is MonoBehaviour mb)
                 {
-                    mb.StopAllCoroutines();
-                    if (mb._enabledState)
-                    {
-                        mb._enabledState = false;
-                        CallMessage(mb, "OnDisable");
-                    }
+                    Stop(mb);
                 }
             }
             foreach (var child in go.transform._children.ToArray())
@@ -510,12 +516,7 @@ namespace UnityEngine
                     {
                         if (c is MonoBehaviour mb)
                         {
-                            mb.StopAllCoroutines();
-                            if (mb._enabledState)
-                            {
-                                mb._enabledState = false;
-                                CallMessage(mb, "OnDisable");
-                            }
+                            Stop(mb);
                         }
                     }
                 }
@@ -552,12 +553,7 @@ namespace UnityEngine
             {
                 if (comp is MonoBehaviour mb)
                 {
-                    mb.StopAllCoroutines();
-                    if (mb._enabledState)
-                    {
-                        mb._enabledState = false;
-                        CallMessage(mb, "OnDisable");
-                    }
+                    Stop(mb);
                     if (mb._awoken)
                     {
                         CallMessage(mb, "OnDestroy");
