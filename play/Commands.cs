@@ -224,7 +224,7 @@ namespace Play
                 {
                     if (t.name != parts[0])
                         continue;
-                    var found = parts.Length == 1 ? t : t.Find(parts[1]);
+                    var found = parts.Length == 1 ? t : Descend(t, parts[1]);
                     if (found == null)
                         continue;
                     if (found.gameObject.activeInHierarchy)
@@ -233,6 +233,21 @@ namespace Play
                 }
             }
             return inactive;
+        }
+
+        // Transform.Find's path walk, where "name[N]" is the N-th of several children of that name.
+        private static Transform Descend(Transform t, string path)
+        {
+            foreach (var part in path.Split('/'))
+            {
+                var bracket = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
+                var name = bracket < 0 ? part : part.Substring(0, bracket);
+                var n = bracket < 0 ? 1 : int.Parse(part.Substring(bracket + 1, part.Length - bracket - 2), CultureInfo.InvariantCulture);
+                t = t.Cast<Transform>().Where(c => c.name == name).Skip(n - 1).FirstOrDefault();
+                if (t == null)
+                    return null;
+            }
+            return t;
         }
 
         private static void Show(string arg)
@@ -275,6 +290,9 @@ namespace Play
                 var pos = go.transform.position;
                 s.Append(" (" + F(pos.x) + ", " + F(pos.y) + ", " + F(pos.z) + ")");
             }
+            var camera = Camera.main;
+            if (camera != null && go.transform.position.z < camera.transform.position.z)
+                s.Append(" (behind the camera)");
             var text = go.GetComponent<Text>();
             if (text != null && text.enabled)
                 s.Append(" text=\"" + text.text.Replace("\n", "\\n") + "\"");
@@ -291,6 +309,12 @@ namespace Play
             var sr = go.GetComponent<SpriteRenderer>();
             if (sr != null && sr.enabled)
                 s.Append(" sprite=" + SpriteName(sr.sprite));
+            // The tint a level object's hit material shows (HitImage highlights through it).
+            if (sr != null && sr.enabled && sr.material.name.Contains("hit_material"))
+            {
+                var tint = sr.material.GetColor(Shader.PropertyToID("_TintColor"));
+                s.Append(" tint=(" + F(tint.r) + ", " + F(tint.g) + ", " + F(tint.b) + ")");
+            }
             var toggle = go.GetComponent<Toggle>();
             if (toggle != null)
                 s.Append(" isOn=" + (toggle.isOn ? "true" : "false"));

@@ -14,6 +14,7 @@ namespace Play
             EngineHost.RegisterScene("MapSceneCE", MapScenes.BuildMapCE);
             EngineHost.RegisterScene("AllCartoon", CartoonScenes.BuildAllCartoon);
             CartoonScenes.Register();
+            LevelScenes.Register();
         }
     }
 }

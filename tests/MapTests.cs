@@ -12,12 +12,14 @@ namespace Tests
         private static CProfileManager Profile => GameController.Instance.GetProfileManager();
         private static CSceneManager Scenes => GameController.Instance.GetSceneManager();
 
+        /// <summary>The loaded GameControllerConfig, as a person building another edition edits it.</summary>
+        internal static GameControllerConfig Config => (GameControllerConfig)typeof(GameController).GetField("_config", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameController.Instance);
+
         /// <summary>The map as a player with this profile (and build) would open it.</summary>
         internal static PlayHarness Map(bool cheats = false, string scene = "MapScene", params (int level, int medal)[] medals)
         {
             var h = new PlayHarness("MainMenuScene");
-            var config = (GameControllerConfig)typeof(GameController).GetField("_config", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameController.Instance);
-            config._buildsType = cheats ? BUILDS_TYPE.MAP_CHEATS : BUILDS_TYPE.STANDARD;
+            Config._buildsType = cheats ? BUILDS_TYPE.MAP_CHEATS : BUILDS_TYPE.STANDARD;
             foreach (var m in medals)
                 Profile.SetLevelMedal(m.level, m.medal);
             h.Do("scene " + scene);

@@ -21,6 +21,8 @@ namespace Tests
             _ownsData = dataDir == null;
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "play-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(DataDir);
+            // A static a new process starts afresh: the income texts' queue time (Time.time starts at 0 again).
+            typeof(game.CIncomeText).GetField("_lastTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0f);
             Host.Start(new[] { "--data", DataDir, "--seed", seed.ToString() }, scene);
         }
 
@@ -53,6 +55,14 @@ namespace Tests
             for (var t = 0f; t < seconds && Scene != name; t += EngineHost.FrameStep)
                 EngineHost.Frame();
             return Scene == name;
+        }
+
+        /// <summary>Runs frames for up to seconds until done holds.</summary>
+        public bool Until(Func<bool> done, float seconds = 10)
+        {
+            for (var t = 0f; t < seconds && !done(); t += EngineHost.FrameStep)
+                EngineHost.Frame();
+            return done();
         }
 
         public void Dispose()

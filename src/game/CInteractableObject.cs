@@ -27,7 +27,7 @@ namespace game
 
         protected HitImage MainImage;
         private GameObject _checkMarker;
-        private readonly List<IUniversalWorker> _arrivedWorkers = new List<IUniversalWorker>();
+        protected readonly List<IUniversalWorker> _arrivedWorkers = new List<IUniversalWorker>();
         private CancellationTokenSource _workCancellationTokenSource;
         private GameObject _workerPos;
 
@@ -153,7 +153,7 @@ namespace game
             // A stage with a special requirement sprite is always refused here, just as a lack of
             // resources is.
             if (CurrentStage.Price.SpecialRequirementsSprite 
-                || !CLevelController.Instance.EnoughResources(CurrentStage.Price.Resources, false))
+                || !CLevelController.Instance.EnoughResources(CurrentStage.Price.Resources, true))
             {
                 OnFailToMatchObjectStageRequirements();
                 return;

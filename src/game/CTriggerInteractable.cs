@@ -9,7 +9,6 @@ namespace game
     public class CTriggerInteractable : CInteractableObject
     {
         public UnityEvent OnArrival = new UnityEvent();
-        private readonly List<IUniversalWorker> _arrivedWorkers = new List<IUniversalWorker>();
 
         /// <summary>
         /// Asks the unit controller to send one worker of each type the current stage requires.

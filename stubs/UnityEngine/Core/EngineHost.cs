@@ -94,9 +94,9 @@ namespace UnityEngine
             }
         }
 
-        public static GameObject CreatePrefab(string name)
+        public static GameObject CreatePrefab(string name, bool rect = false)
         {
-            var go = new GameObject(name);
+            var go = rect ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
             go._prefab = true;
             return go;
         }
