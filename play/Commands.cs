@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -90,6 +91,12 @@ namespace Play
                     return;
                 case "quit":
                     _quit = true;
+                    return;
+                case "focus":
+                    // The window loses the focus and gets it back.
+                    EngineHost.SendFocus(false);
+                    EngineHost.SendFocus(true);
+                    EngineHost.Frame();
                     return;
                 case "click":
                 case "rclick":
@@ -213,18 +220,26 @@ namespace Play
             return SceneManager.GetActiveScene().GetRootGameObjects().Concat(EngineHost.DontDestroyOnLoadRoots);
         }
 
-        /// <summary>A path from a root, or from an object of that name anywhere; active objects first.</summary>
+        /// <summary>
+        /// A path from a root, or from an object of that name anywhere; active objects first.
+        /// NAME[n] starts at the n-th object of that name (from 1, in hierarchy order), e.g. a prefab's clones.
+        /// </summary>
         public static GameObject Find(string path)
         {
             var parts = path.Split(new[] { '/' }, 2);
+            var nth = Regex.Match(parts[0], @"^(.+)\[(\d+)\]$");
+            var name = nth.Success ? nth.Groups[1].Value : parts[0];
+            var skip = nth.Success ? int.Parse(nth.Groups[2].Value, CultureInfo.InvariantCulture) : 0;
             GameObject inactive = null;
             foreach (var root in Roots())
             {
                 foreach (var t in root.GetComponentsInChildren<Transform>(true))
                 {
-                    if (t.name != parts[0])
+                    if (t.name != name || --skip > 0)
                         continue;
                     var found = parts.Length == 1 ? t : t.Find(parts[1]);
+                    if (skip == 0)
+                        return found != null ? found.gameObject : null;
                     if (found == null)
                         continue;
                     if (found.gameObject.activeInHierarchy)
@@ -274,6 +289,9 @@ namespace Play
             {
                 var pos = go.transform.position;
                 s.Append(" (" + F(pos.x) + ", " + F(pos.y) + ", " + F(pos.z) + ")");
+                var angles = go.transform.rotation.eulerAngles;
+                if (angles != Vector3.zero)
+                    s.Append(" rotation=(" + F(angles.x) + ", " + F(angles.y) + ", " + F(angles.z) + ")");
             }
             var text = go.GetComponent<Text>();
             if (text != null && text.enabled)
@@ -288,9 +306,18 @@ namespace Play
             var graphic = go.GetComponent<Graphic>();
             if (graphic != null && graphic.enabled && graphic.color.a < 1)
                 s.Append(" alpha=" + F(graphic.color.a));
+            if (graphic != null && graphic.enabled && (graphic.color.r < 1 || graphic.color.g < 1 || graphic.color.b < 1))
+                s.Append(" color=(" + F(graphic.color.r) + ", " + F(graphic.color.g) + ", " + F(graphic.color.b) + ")");
             var sr = go.GetComponent<SpriteRenderer>();
             if (sr != null && sr.enabled)
                 s.Append(" sprite=" + SpriteName(sr.sprite));
+            var renderer = go.GetComponent<Renderer>();
+            var texture = renderer != null && !(renderer is SpriteRenderer) && renderer.enabled ? renderer.material.mainTexture : null;
+            if (texture != null)
+                s.Append(" texture=" + texture.name + " (" + texture.width + "x" + texture.height + ")");
+            foreach (var source in Own<AudioSource>(go))
+                if (source.isPlaying)
+                    s.Append(" playing=" + source.clip.name);
             var toggle = go.GetComponent<Toggle>();
             if (toggle != null)
                 s.Append(" isOn=" + (toggle.isOn ? "true" : "false"));

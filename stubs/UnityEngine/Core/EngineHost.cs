@@ -606,6 +606,18 @@ namespace UnityEngine
             }
         }
 
+        // OnApplicationFocus(hasFocus) to the active behaviours, as when the player's window gains or loses the focus.
+        public static void SendFocus(bool hasFocus)
+        {
+            foreach (var mb in _behaviours.ToArray())
+            {
+                if (mb._enabledState && !mb._destroyed)
+                {
+                    CallMessage(mb, "OnApplicationFocus", hasFocus);
+                }
+            }
+        }
+
         private sealed class FrameSyncContext : SynchronizationContext
         {
             private readonly Queue<(SendOrPostCallback d, object state)> _queue = new Queue<(SendOrPostCallback, object)>();

@@ -53,8 +53,14 @@ namespace UnityEngine
             return default;
         }
 
+        // The object itself is always searched, active or not; its children only while active unless includeInactive.
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
+            var own = GetComponent<T>();
+            if (own != null)
+            {
+                return own;
+            }
             var all = GetComponentsInChildren<T>(includeInactive);
             return all.Length > 0 ? all[0] : default;
         }

@@ -90,7 +90,9 @@ namespace UnityEngine.UI
     {
     }
 
-    public class Dropdown : Selectable
+    // A click opens the list: a "Dropdown List" child with a Toggle "Item i: option" per option (the
+    // chosen one on); clicking an item chooses it and closes the list.
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class DropdownEvent : UnityEvent<int>
@@ -115,6 +117,27 @@ namespace UnityEngine.UI
         }
 
         public void AddOptions(List<string> options) => _options.AddRange(options);
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (transform.Find("Dropdown List") != null)
+                return;
+            var list = new GameObject("Dropdown List", typeof(RectTransform));
+            list.transform.SetParent(transform, false);
+            for (var i = 0; i < _options.Count; i++)
+            {
+                var index = i;
+                var item = new GameObject("Item " + i + ": " + _options[i], typeof(RectTransform));
+                item.transform.SetParent(list.transform, false);
+                var toggle = item.AddComponent<Toggle>();
+                toggle.isOn = i == _value;
+                toggle.onValueChanged.AddListener(_ =>
+                {
+                    value = index;
+                    Destroy(list);
+                });
+            }
+        }
     }
 
     public class Scrollbar : Selectable
