@@ -14,6 +14,8 @@ namespace Play
             EngineHost.RegisterScene("MapSceneCE", MapScenes.BuildMapCE);
             EngineHost.RegisterScene("AllCartoon", CartoonScenes.BuildAllCartoon);
             CartoonScenes.Register();
+            EngineHost.RegisterScene("CollectorsContent", CollectorsScenes.BuildCollectorsContent);
+            EngineHost.RegisterScene("ModelViewer", CollectorsScenes.BuildModelViewer);
         }
     }
 }

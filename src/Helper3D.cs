@@ -38,7 +38,7 @@ public class Helper3D : MonoBehaviour {
             lastChecks.Add(DateTime.MinValue);
             models.Add(root.GetChild(i));
             modelInfos.Add(models[i].name);
-            var renderers = models[i].GetComponentsInChildren<Renderer>();
+            var renderers = models[i].GetComponentsInChildren<Renderer>(true);
             foreach (var renderer in renderers) {
                 // Renderers whose material name matches one already collected share that material,
                 // so each distinct material is reloaded once and listed under the first model that
