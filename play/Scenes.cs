@@ -15,6 +15,8 @@ namespace Play
             EngineHost.RegisterScene("AllCartoon", CartoonScenes.BuildAllCartoon);
             CartoonScenes.Register();
             LevelScenes.Register();
+            EngineHost.RegisterScene("CollectorsContent", CollectorsScenes.BuildCollectorsContent);
+            EngineHost.RegisterScene("ModelViewer", CollectorsScenes.BuildModelViewer);
         }
     }
 }

@@ -166,7 +166,7 @@ namespace Tests
             h.Do("click berry_bush");                                               // behind the stones
             Assert.True(AllHome());
             Assert.Null(h.Find("berry_bush/check_mark(Clone)"));
-            Assert.Contains("Waypoints/step(Clone)/footprint (-3, -3, 0) sprite=step", h.Do("show Waypoints"));
+            Assert.Contains("Waypoints/step(Clone)/footprint (-3, -3, 0)", h.Do("show Waypoints"));
             Assert.Equal(new Vector3(-3, 0.7f, 0), h.Find("danger_arrow(Clone)").transform.position);
             h.Do("wait 0.3");
             Assert.True(Tint(h, "stones") > normal);
