@@ -240,6 +240,11 @@ namespace Play
 
             Skills(canvas);
 
+            // The award popup: below the screen's edge until an award slides it in.
+            var award = Build.Image("achievement", canvas, "achievement_bg", new Vector2(0, -100)).gameObject.AddComponent<AchievementPanel>();
+            award.AwardImage = Build.Image("image", award.transform);
+            award.AwardName = Build.Text("name", award.transform);
+
             // The start panel: the level's name and its goals; its button closes it.
             var start = Build.Image("start_panel", canvas, "start_panel").gameObject;
             var startPanel = start.AddComponent<StartPanel>();
@@ -446,6 +451,26 @@ namespace Play
                 fx.AddComponent<SpriteRenderer>();
                 fx.SetActive(false);
             }
+        }
+
+        /// <summary>
+        /// An enemy prefab: CEnemy with its image and radar_zone (a 3D collider whose bounds scare the
+        /// workers in it), and CEnemyInteractable, which a hero fights for fightTime once clicked.
+        /// </summary>
+        public static CEnemy Enemy(string name, float fightTime)
+        {
+            var go = Build.Prefab(name);
+            var animator = HitImage(go.transform, name).GetComponent<Animator>();
+            animator.AddState("Idle");
+            animator.AddState("attack");
+            Build.Obj("radar_zone", go.transform).AddComponent<BoxCollider>().size = new Vector3(2, 2, 1);
+            go.AddComponent<BoxCollider2D>();
+            var enemy = go.AddComponent<CEnemy>();
+            var fight = go.AddComponent<CEnemyInteractable>();
+            Build.Set(fight, "nameTitle", name);
+            Build.Set(fight, "stages", new List<Stage> { Stage("fight", Res(), Res(), fightTime, (E_PEOPLE_TYPE.E_HERO_BIG, "attack")) });
+            go.AddComponent<CClickInteraction>();
+            return enemy;
         }
 
         /// <summary>A level object at pos: its image (HitImage on a hit_material), a collider, CClickInteraction and T with its stages.</summary>
