@@ -291,6 +291,13 @@ namespace Play
             var sr = go.GetComponent<SpriteRenderer>();
             if (sr != null && sr.enabled)
                 s.Append(" sprite=" + SpriteName(sr.sprite));
+            if (sr != null && sr.enabled && (sr.color.r < 1 || sr.color.g < 1 || sr.color.b < 1))
+                s.Append(" tint=" + F(sr.color.r) + "," + F(sr.color.g) + "," + F(sr.color.b));
+            if (sr != null && sr.enabled && sr.color.a < 1)
+                s.Append(" alpha=" + F(sr.color.a));
+            var animator = go.GetComponent<Animator>();
+            if (animator != null && animator.enabled)
+                s.Append(" animating");
             var toggle = go.GetComponent<Toggle>();
             if (toggle != null)
                 s.Append(" isOn=" + (toggle.isOn ? "true" : "false"));

@@ -14,6 +14,8 @@ namespace Play
             EngineHost.RegisterScene("MapSceneCE", MapScenes.BuildMapCE);
             EngineHost.RegisterScene("AllCartoon", CartoonScenes.BuildAllCartoon);
             CartoonScenes.Register();
+            EngineHost.RegisterScene("Level_101", MiniGameScenes.BuildMajong);
+            EngineHost.RegisterScene("Level_201", MiniGameScenes.BuildNuts);
         }
     }
 }
