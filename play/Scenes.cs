@@ -17,6 +17,8 @@ namespace Play
             LevelScenes.Register();
             EngineHost.RegisterScene("CollectorsContent", CollectorsScenes.BuildCollectorsContent);
             EngineHost.RegisterScene("ModelViewer", CollectorsScenes.BuildModelViewer);
+            EngineHost.RegisterScene("Level_101", MiniGameScenes.BuildMajong);
+            EngineHost.RegisterScene("Level_201", MiniGameScenes.BuildNuts);
         }
     }
 }
