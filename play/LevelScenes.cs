@@ -54,7 +54,8 @@ namespace Play
             {
                 new Vector2(-6, -3), new Vector2(-3, -3), new Vector2(0, -3), new Vector2(3, -3), new Vector2(6, -3),
                 new Vector2(-3, 0), new Vector2(-3, 3), new Vector2(3, 0), new Vector2(3, 3), new Vector2(0, 0),
-            }, (0, 1), (1, 2), (2, 3), (3, 4), (1, 5), (5, 6), (3, 7), (7, 8), (2, 9));
+                new Vector2(-6, 0), new Vector2(-6, 3),
+            }, (0, 1), (1, 2), (2, 3), (3, 4), (1, 5), (5, 6), (3, 7), (7, 8), (2, 9), (0, 10), (10, 11));
             House(level, new Vector3(-7, -3.5f), new Vector3(-6, -3), 2);
 
             var work = (E_PEOPLE_TYPE.E_WORKER, "work");
@@ -115,8 +116,25 @@ namespace Play
                 Stage("light", Res(), Res(), 0, work));
             fire.InteractionDisabledTooltip = "signal_fire_lit";
 
-            HelpScroll(level, "help_scroll", new Vector3(-6, 1.5f), "help_scroll_1");
+            HelpScroll(level, "help_scroll", new Vector3(-8, 1.5f), "help_scroll_1");
             Owl("owl", new Vector3(6, 2), "owl_1");
+
+            // The wolves' wood: mushrooms on a road where a wolf patrols, the hero fights it.
+            Object<CResource>(level, "mushrooms", new Vector3(-6, 3.7f),
+                Stage("pick", Res(), Res((level.Food, 10)), 3, (E_PEOPLE_TYPE.E_WORKER, "search")));
+            var wolf = Enemy("wolf", 2);
+            Build.Set(wolf, "_speed", 1f);
+            EnemyGenerator("wolf_den", wolf, new Vector3(-7, 4.5f), 15, 30, new Vector2(-6, 0), new Vector2(-6, 3));
+
+            // The tutorial: the tree first, then the farm a few seconds in, then the berry bush once it can be reached.
+            var tutorial = Tutorial();
+            var farmBuilt = Build.Obj("farm_built", tutorial.transform).AddComponent<ManualEventTrigger>();
+            Build.Wire(farm.Stages[0].interaction.EndInteraction, farmBuilt, "ActivateTrigger");
+            var timeout = Build.Obj("timeout", tutorial.transform).AddComponent<TimeoutEventTrigger>();
+            timeout.Timeout = 3;
+            Hint(tutorial, "tutorial_hint_1", tree.gameObject, new GameEventTrigger[0], StageTrigger(tree, "chop"));
+            Hint(tutorial, "tutorial_hint_2", farm.gameObject, new GameEventTrigger[] { timeout }, farmBuilt);
+            Hint(tutorial, "tutorial_hint_3", berries.gameObject, new GameEventTrigger[] { berries.gameObject.AddComponent<ObjectReachableEventTrigger>() }, StageTrigger(berries, "pick"));
 
             Sub<CSubObjectiveStage>(farm.gameObject, 0).TargetStageName = "upgrade";
             Sub<CSubObjectiveStage>(bridge.gameObject, 0).TargetStageName = "repair";
@@ -240,8 +258,8 @@ namespace Play
 
             Skills(canvas);
 
-            // The award popup: below the screen's edge until an award slides it in.
-            var award = Build.Image("achievement", canvas, "achievement_bg", new Vector2(0, -100)).gameObject.AddComponent<AchievementPanel>();
+            // The award popup: under the screen's lower edge (its anchor) until an award slides it up.
+            var award = Build.Image("achievement", canvas, "achievement_bg").gameObject.AddComponent<AchievementPanel>();
             award.AwardImage = Build.Image("image", award.transform);
             award.AwardName = Build.Text("name", award.transform);
 
@@ -268,9 +286,9 @@ namespace Play
             Build.Button("yes_button", simple.transform, null, null, null, "Yes");
             Build.Wire(Build.Button("no_button", simple.transform, simple, "SetActive", false, "No").onClick, controller, "SetButtonsInteractible", true);
             simple.SetActive(false);
-            var menu = Build.Image("in_game_menu", canvas, "panel_bg").gameObject;
-            Build.Rect("buttons", menu.transform);
-            menu.SetActive(false);
+            InGameMenu(canvas);
+            canvas.gameObject.AddComponent<CLevelCheats>().cheatsResources = baseResources;
+            Build.Obj("BG Camera").AddComponent<Camera>();
 
             // The result: the level's name, the time, three medals, continue and replay.
             var result = Build.Image("level_result", canvas, "result_bg").gameObject.AddComponent<CLevelResult>();
@@ -283,6 +301,90 @@ namespace Play
             Build.Button("replay_button", result.transform, controller, "MoveToScene", "Restart", "Replay");
             result.gameObject.SetActive(false);
             return level;
+        }
+
+        // The in-game menu (a root Panel that Escape or the HUD's menu button opens): its buttons, the
+        // confirm panel and the walkthrough page, child panels that Escape closes.
+        private static void InGameMenu(Transform canvas)
+        {
+            var menu = Build.Image("in_game_menu", canvas, "panel_bg").gameObject;
+            var inGameMenu = menu.AddComponent<InGameMenu>();
+            var panel = menu.AddComponent<Panel>();
+            var buttons = panel.ButtonHolder = Build.Rect("buttons", menu.transform).gameObject;
+            Panel Child(string name)
+            {
+                var child = Build.Image(name, menu.transform, "panel_bg").gameObject;
+                var childPanel = child.AddComponent<Panel>();
+                Build.Set(childPanel, "Parent", panel);
+                Build.Button("close", child.transform, childPanel, "Close", null, "X");
+                child.SetActive(false);
+                return childPanel;
+            }
+            var simple = Child("simple_panel");
+            Build.Text("title", simple.transform);
+            Build.Button("yes_button", simple.transform, null, null, null, "Yes");
+            var walkthrough = Child("walkthrough");
+            walkthrough.gameObject.AddComponent<InGameMenuWalkthrough>();
+            var guide = Build.Rect("guide", walkthrough.transform).gameObject.AddComponent<GuideDisplayPanel>();
+            guide.WalkthroughImage = Build.Image("screenshot", guide.transform);
+            guide.WalkthroughText = Build.Text("text", guide.transform);
+            Build.Rect("scrollbar", guide.transform).gameObject.AddComponent<Scrollbar>();
+
+            Build.Button("resume", buttons.transform, menu, "SetActive", false, "Resume");
+            Build.Button("walkthrough", buttons.transform, walkthrough, "Open", null, "Walkthrough");
+            Build.Button("restart", buttons.transform, inGameMenu, "ShowSimplePanel", "Restart", "Restart");
+            Build.Button("map", buttons.transform, inGameMenu, "ShowSimplePanel", "MapScene", "Map");
+            Build.Button("main_menu", buttons.transform, inGameMenu, "ShowSimplePanel", "MainMenuScene", "Main menu");
+            menu.SetActive(false);
+
+            var open = Build.Button("menu_button", canvas, panel, "Open", null, "Menu");
+            open.gameObject.AddComponent<InGameMenuButton>().InGameMenuPanel = panel;
+        }
+
+        /// <summary>The tutorial's canvas: CTutorialControl, whose child hints show one at a time.</summary>
+        public static CTutorialControl Tutorial()
+        {
+            return Build.Canvas("TutorialCanvas").gameObject.AddComponent<CTutorialControl>();
+        }
+
+        /// <summary>
+        /// A hint of the tutorial: its text (the key's), an arrow at pointAt, a button that turns
+        /// hints off, shown once its show triggers fired, hidden once its hide triggers did.
+        /// </summary>
+        public static CTutorialHint Hint(CTutorialControl tutorial, string key, GameObject pointAt, GameEventTrigger[] show, params GameEventTrigger[] hide)
+        {
+            var hint = Build.Image(key, tutorial.transform, "hint_bg").gameObject.AddComponent<CTutorialHint>();
+            Build.Text("text", hint.transform, GameController.Instance.GetTextReplaceController().GetTextByKey(key));
+            Build.Button("hints_off", hint.transform, tutorial, "OffTutorial", null, "Turn hints off");
+            hint.TriggersToShow = show.ToList();
+            hint.TriggersToHide = hide.ToList();
+            hint.ObjectsToPoint = new List<GameObject> { pointAt };
+            var arrow = Build.Prefab("tutorial_arrow");
+            Build.SpriteObj("arrow", arrow.transform, "tutorial_arrow");
+            hint.TutorialArrowPrefab = arrow.AddComponent<CTutorialArrow>();
+            return hint;
+        }
+
+        /// <summary>A trigger on an object, set off when its stage named stage completes.</summary>
+        public static ObjectStageEventTrigger StageTrigger(CInteractableObject obj, string stage)
+        {
+            var trigger = obj.gameObject.AddComponent<ObjectStageEventTrigger>();
+            trigger.TargetStage = stage;
+            return trigger;
+        }
+
+        /// <summary>An enemy generator at pos sending enemy along its route (world points) after firstDelay, then each cooldown.</summary>
+        public static CEnemyGenerator EnemyGenerator(string name, CEnemy enemy, Vector3 pos, float firstDelay, float cooldown, params Vector2[] route)
+        {
+            var go = Build.Obj(name);
+            go.transform.position = pos;
+            go.AddComponent<Graph>().points = route.Select(p => new GraphVertice { point = (Vector3)p - pos }).ToList();
+            var generator = go.AddComponent<CEnemyGenerator>();
+            generator.enemyPrefrab = enemy;
+            generator.FirstDelay = firstDelay;
+            Build.Set(generator, "cooldownTime", cooldown);
+            TimeBar(go.transform);
+            return generator;
         }
 
         // The inventory strip: four slots (a background with its Tooltip, the icon, the count, a flash),

@@ -127,9 +127,9 @@ namespace Tests
             Engine.Fresh();
             var n = Environment.NewLine;
             var expected = "Level 1" + n + n + Engine.Text("Goals") + n
-                + " - " + Engine.Text("goal_food").Replace("{0}", "20") + n + " - " + Engine.Text("goal_house") + n + n
+                + " - " + Engine.Text("level_1_goal_1") + n + " - " + Engine.Text("goal_food").Replace("{0}", "60") + n + " - " + Engine.Text("level_1_goal_3") + n + n
                 + Engine.Text("walkthrough_comment_1") + n
-                + string.Concat(Enumerable.Range(1, 3).Select(i => i + ") " + Engine.Text("walkthrough_step_1_" + i) + n));
+                + string.Concat(Enumerable.Range(1, 5).Select(i => i + ") " + Engine.Text("walkthrough_step_1_" + i) + n));
             Assert.Equal(expected, Resources.Load<WalkthroughItem>("Walkthroughs/Level1").GetWalkthroughText());
         }
 

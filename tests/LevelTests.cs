@@ -363,6 +363,7 @@ namespace Tests
             Assert.Equal("Level 1", h.Get<Text>("level_result/title").text);
             Assert.Equal(1, h.Get<Image>("level_result/medals/medal_3").color.a);
             Assert.Equal(3, Profile.GetLevelMedal(1));
+            Assert.Equal(1, Profile.GetProperty("ach_no_boost"));                        // no skill was used
 
             h.Do("click level_result/continue_button");
             Assert.True(h.WaitScene("Cartoon_2"));

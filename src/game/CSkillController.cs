@@ -286,12 +286,12 @@ namespace game
             }
 
             foreach (var buildingRes in buildingsRes)
-                buildingRes.ChangeGenerateTime(addCount);
+                buildingRes.ChangeGenerateTime(-addCount);
 
             yield return new WaitForSeconds(SkillActiveTime[2]);
 
             foreach (var buildingRes in buildingsRes)
-                buildingRes.ChangeGenerateTime(-addCount);
+                buildingRes.ChangeGenerateTime(addCount);
         }
     }
 }

@@ -37,6 +37,7 @@ namespace game
         {
             GameController.Instance.GetProfileManager().SetCommonProperty("isShowHint", 0);
             _hints.ForEach(h => h.Disable());
+            gameObject.SetActive(false);
         }
 
         private void StartTutorial() {
