@@ -136,6 +136,8 @@ namespace Play
                 var selectable = target.GetComponent<Selectable>();
                 var handlers = Own<IPointerClickHandler>(target);
                 var ui = handlers.Length > 0 || selectable is Button || selectable is Toggle;
+                if (!ui)
+                    go = Hit(go);
                 Input.SetMouseButton(0, true);
                 FrameWith(() => { if (!ui && go) go.SendMessage("OnMouseDown"); });
                 Input.SetMouseButton(0, false);
@@ -181,6 +183,18 @@ namespace Play
                     go.SendMessage("OnMouseExit");
             }
             EngineHost.Frame();
+        }
+
+        // The pointer over a collider's object hits the nearest collider there, as the engine's raycast does (ice over an object).
+        private static GameObject Hit(GameObject go)
+        {
+            var p = go.transform.position;
+            if (go.GetComponent<Collider2D>() == null)
+                return go;
+            var front = UnityEngine.Object.FindObjectsOfType<Collider2D>()
+                .Where(c => c.enabled && c.transform.position.z < p.z - 0.01f && c.bounds.min.x <= p.x && p.x <= c.bounds.max.x && c.bounds.min.y <= p.y && p.y <= c.bounds.max.y)
+                .OrderBy(c => c.transform.position.z).FirstOrDefault();
+            return front != null ? front.gameObject : go;
         }
 
         // One frame in which before runs where the engine sends mouse events: after input, before Update.
@@ -342,6 +356,10 @@ namespace Play
             foreach (var source in Own<AudioSource>(go))
                 if (source.isPlaying)
                     s.Append(" playing=" + source.clip.name);
+            // The state an Animator played last.
+            var animator = go.GetComponent<Animator>();
+            if (animator != null && animator.PlayedState != null)
+                s.Append(" state=" + animator.PlayedState);
             var toggle = go.GetComponent<Toggle>();
             if (toggle != null)
                 s.Append(" isOn=" + (toggle.isOn ? "true" : "false"));

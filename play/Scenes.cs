@@ -15,6 +15,7 @@ namespace Play
             EngineHost.RegisterScene("AllCartoon", CartoonScenes.BuildAllCartoon);
             CartoonScenes.Register();
             LevelScenes.Register();
+            EngineHost.RegisterScene("Level_2", Level2Scene.BuildLevel2);
             EngineHost.RegisterScene("CollectorsContent", CollectorsScenes.BuildCollectorsContent);
             EngineHost.RegisterScene("ModelViewer", CollectorsScenes.BuildModelViewer);
         }

@@ -36,6 +36,8 @@ namespace game
             if (enemies.Count < maxEnemies)
             {
                 var enemy = Instantiate(enemyPrefrab);
+                enemy.Waypoints = waypoints;
+                enemy.OnDefeated.AddListener(() => RemoveEnemy(enemy));
                 enemies.Add(enemy);
             }
         }

@@ -81,6 +81,9 @@ namespace UnityEngine
                 b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
         }
 
+        // Host only (show): the state last played.
+        public string PlayedState => _played == null ? null : Find(_played.Value)?.name;
+
         public void SetBool(string name, bool value) => _parameters[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => _parameters[id] = value;
         public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);

@@ -1,0 +1,249 @@
+using System.Collections.Generic;
+using System.Linq;
+using game;
+using UnityEngine;
+using UnityEngine.Events;
+using static Play.LevelScenes;
+
+namespace Play
+{
+    /// <summary>
+    /// Level 2, built from Level 1's parts and wired through UnityEvents as a designer would: the
+    /// magic altar that makes the hero gold and calls a magic worker, tasks for the gold hero and for
+    /// Heimdall, ice that the frost lays on the woodpile and the fishing hole, the ice dome, the
+    /// Nanuk quest (trumpet, force place, Nanuk), two crystals, a trader, a brazier whose flare
+    /// breaks the ice, a snowdrift that slows workers and the troll cave that sends trolls.
+    /// </summary>
+    public static class Level2Scene
+    {
+        /// <summary>
+        /// Level 2: goals are to break the ice dome, tame Nanuk and destroy the troll cave; at the
+        /// end the heroes walk to the finish point and dance.
+        /// </summary>
+        public static void BuildLevel2()
+        {
+            var level = LevelCanvas("level_2_dialog_", "level_2_end_dialog_", 3, "level_2_goal_1", "level_2_goal_2", "level_2_goal_3");
+            var config = level.Config;
+            config.start_resorce = Res((level.Food, 30), (level.Wood, 30), (level.Stone, 20), (level.Gold, 20), (level.Mana, 20));
+            config.timing = new LevelTimingData { goldTime = 300, silverTime = 120, bronzeTime = 120 };
+            config.music = LEVEL_MUSIC_TYPE.MYSTICAL_THEME;
+            config.ambient = LEVEL_AMBIENT_TYPE.WIND;
+            config.StartLevelEvent = new UnityEvent();
+            config.EndLevelEvent = new UnityEvent();
+
+            Waypoints(new[]
+            {
+                new Vector2(-6, -3), new Vector2(-3, -3), new Vector2(0, -3), new Vector2(3, -3), new Vector2(6, -3),
+                new Vector2(-3, 0), new Vector2(-3, 3), new Vector2(0, 0), new Vector2(3, 0), new Vector2(6, 0),
+                new Vector2(3, 3), new Vector2(6, 3), new Vector2(0, 3), new Vector2(-6, 0), new Vector2(-6, 3),
+            }, (0, 1), (1, 2), (2, 3), (3, 4), (1, 5), (5, 6), (6, 12), (2, 7), (3, 8), (4, 9), (8, 10), (10, 11), (5, 13), (13, 14));
+            var unit = House(level, new Vector3(-7, -3.5f), new Vector3(-6, -3), 2);
+            var hero = unit.transform.Find("hero").GetComponent<CHero>();
+            hero.invisible_wait_state = false;
+            hero.UpgradedSprite = Build.Sprite("hero_big_gold");
+            Build.Obj("upgrade_animation", hero.transform.Find("image")).SetActive(false);
+            var awards = Build.Obj("awards").AddComponent<AwardsInterface>();
+            Build.Wire(hero.OnHeroUpgrade, awards, "ReceiveVelundAward");
+
+            // The magic altar: the hero vanishes into its light and comes back gold; or a magic worker.
+            var work = (E_PEOPLE_TYPE.E_WORKER, "work");
+            var altar = Object<CChoiceObject>(level, "MagickAltar", new Vector3(-3, -2.3f),
+                Stage("bless", Res((level.Mana, 10)), Res(), 2, (E_PEOPLE_TYPE.E_HERO_BIG, "work")),
+                Stage("summon", Res((level.Gold, 10)), Res(), 1, work));
+            ChoiceMenu(altar, ("choice_bless", true), ("choice_summon", true));
+            var away = Teleport(altar.gameObject, E_PEOPLE_TYPE.E_HERO_BIG);
+            var back = Teleport(altar.gameObject, E_PEOPLE_TYPE.E_HERO_BIG_GOLD);
+            Build.Wire(altar.Stages[0].interaction.StartInteraction, away, "TeleportAwayNow");
+            Build.Wire(altar.Stages[0].interaction.EndInteraction, altar, "UpgradeEvarand");
+            Build.Wire(altar.Stages[0].interaction.EndInteraction, back, "TeleportInGame");
+            Build.Wire(altar.Stages[1].interaction.EndInteraction, altar, "AddMagicWorker");
+
+            // Only the gold hero breaks the rune stone, which raises the wood income.
+            var rune = Object<CObstacle>(level, "rune_stone", new Vector3(0, -2.3f),
+                Stage("break", Res(), Res((level.Stone, 10)), 2, (E_PEOPLE_TYPE.E_HERO_BIG_GOLD, "hammer")));
+            var profit = rune.gameObject.AddComponent<ResourseProfitChanger>();
+            profit.Resourse = level.Wood;
+            Build.Wire(rune.Stages[0].interaction.EndInteraction, profit, "AddBonusIncomeResource", 5);
+            Build.Wire(rune.Stages[0].interaction.EndInteraction, profit, "AddBonusIncomePercent", 50);
+            var heimdall = (E_PEOPLE_TYPE.E_HAIMDALL, "work");
+            Object<CObstacle>(level, "bifrost", new Vector3(-6, 0.7f), Stage("cross", Res(), Res(), 1, heimdall));
+            Object<CChoiceObject>(level, "HeimdallAltar", new Vector3(6, 3.7f), Stage("call", Res(), Res(), 1, heimdall));
+
+            // Ice: the frost freezes the woodpile, then the fishing hole, every half minute.
+            var ice = Build.Prefab("ice");
+            ice.AddComponent<SpriteRenderer>().sprite = Build.Sprite("ice");
+            ice.AddComponent<BoxCollider2D>().size = new Vector2(1.6f, 1.6f);
+            var iceBlock = ice.AddComponent<Ice>();
+            var particles = Build.Prefab("ice_particles");
+            particles.AddComponent<ParticleSystem>();
+            Build.Set(iceBlock, "iceParticles", particles);
+            Build.Set(iceBlock, "iceBreakSound", new AudioClip { name = "ice_break" });
+            var woodpile = Object<CRepeatable>(level, "woodpile", new Vector3(-3, 0.7f), Stage("chop", Res(), Res((level.Wood, 10)), 1, work));
+            woodpile.repeatTimes = 20;
+            var fishHole = Object<CResource>(level, "fish_hole", new Vector3(0, 0.7f),
+                Stage("fish", Res(), Res((level.Food, 15)), 1, (E_PEOPLE_TYPE.E_WORKER, "search")));
+            var fishing = Build.Obj("ice_fishing").AddComponent<CooldownObjectsController>();
+            fishing.ManagedObjects = new List<CInteractableObject> { fishHole };
+            fishing.Cooldown = 10;
+            Build.Wire(fishHole.Stages[0].interaction.EndInteraction, fishing, "ShutdownObjectUntilCooldown", fishHole);
+            Build.Wire(config.EndLevelEvent, fishing, "ShutdownAll");
+            var frost = Chain("frost", 30, true,
+                (woodpile.gameObject.AddComponent<CFreezeableObject>(), "Freeze", ice, 1),
+                (fishHole.gameObject.AddComponent<CFreezeableObject>(), "Freeze", ice, 1));
+            Build.Wire(config.StartLevelEvent, frost, "StartInteraction", 30f);
+
+            // The brazier: once lit, its flare ring grows and breaks the ice it reaches.
+            var brazier = Object<CTriggerInteractable>(level, "brazier", new Vector3(6, 0.7f), Stage("light", Res(), Res(), 0, work));
+            brazier.InteractionDisabledTooltip = "brazier_lit";
+            var flare = Build.Obj("flare_ring", brazier.transform);
+            flare.AddComponent<CircleCollider2D>().isTrigger = true;
+            flare.AddComponent<ParticleSystem>();
+            flare.AddComponent<FlareRing>();
+            flare.SetActive(false);
+            Build.Wire(brazier.OnArrival, flare, "SetActive", true);
+            Build.Wire(brazier.OnArrival, brazier, "FinishWorking");
+            Build.Wire(brazier.OnArrival, brazier, "set_InteractionDisabled", true);
+
+            // The ice dome: clicks crack it through its states; broken, it counts for the first goal.
+            var dome = Build.Obj("ice_dome", null, new Vector3(1.2f, 1.6f));
+            dome.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
+            for (var i = 0; i < 5; i++)
+                Build.SpriteObj("state_" + i, dome.transform, "ice_dome_" + i).gameObject.SetActive(i == 0);
+            TimeBar(dome.transform).ManualMode = true;
+            var domeBehavior = dome.AddComponent<PowerDomeBehavior>();
+            domeBehavior.ClicksToBreak = 8;
+            domeBehavior.ClickSound = new AudioClip { name = "dome_click" };
+            domeBehavior.BreakSound = new AudioClip { name = "dome_crack" };
+            Build.Wire(domeBehavior.OnDomeBreak, Sub<CSubObjectiveManual>(dome, 0), "CompleteSubObjective");
+            Build.Wire(domeBehavior.OnDomeBreak, awards, "ReceiveIglooAward");
+            Build.Wire(domeBehavior.OnDomeBreak, hero, "MoveToAndRotateFace", dome);
+
+            // The Nanuk quest: the trumpet lifts the force place's dome for a while; the hero fights
+            // Nanuk there for his fang, with which Nanuk is tamed.
+            var fang = Build.Sprite("nanuk_fang");
+            var trumpet = Object<CRepairable>(level, "trumpet", new Vector3(3, -2.3f), Stage("blow", Res(), Res(), 1, work));
+            var forcePlace = Object<CRepairable>(level, "force_place", new Vector3(6, -2.3f),
+                Stage("fight", Res(), Res((fang, 1)), 5, (E_PEOPLE_TYPE.E_HERO_BIG, "attack")));
+            forcePlace.InteractionDisabledTooltip = "force_place_closed";
+            Build.Obj("nanuk_position", forcePlace.transform, new Vector3(0.5f, -0.7f));
+            var nanukObject = Object<CObstacle>(level, "nanuk", new Vector3(3, 3),
+                Stage("tame", Res((fang, 1)), Res(), 2, (E_PEOPLE_TYPE.E_HERO_BIG, "work")));
+            Build.Set(nanukObject, "dangerWeight", 1);
+            var nanukAnimator = nanukObject.GetComponentInChildren<Animator>();
+            nanukAnimator.AddState("Idle");
+            nanukAnimator.AddState("attack");
+            var nanuk = nanukObject.gameObject.AddComponent<Nanuk>();
+            nanuk.hero_type = E_PEOPLE_TYPE.E_NANUK;
+            nanuk.invisible_wait_state = false;
+            var quest = Build.Obj("nanuk_quest").AddComponent<NanukFightQuest>();
+            quest.Trumpet = trumpet;
+            quest.ForcePlace = forcePlace;
+            quest.PowerDome = Build.SpriteObj("force_dome", forcePlace.transform, "force_dome", new Vector3(0, 0, -0.2f)).gameObject;
+            quest.Nanuk = nanuk;
+            quest.NanukTimeBar = TimeBar(forcePlace.transform);
+            quest.TrumpetRepeatPrice = Res((level.Food, 20));
+            quest.TrumpetTimeout = 30;
+            Build.Wire(trumpet.Stages[0].interaction.EndInteraction, quest, "OnTrumpetUsed");
+            Build.Wire(forcePlace.Stages[0].interaction.StartInteraction, quest, "OnForceplaceUsed");
+            Build.Wire(nanukObject.Stages[0].interaction.EndInteraction, quest, "CompleteQuest");
+            Build.Wire(nanukObject.Stages[0].interaction.EndInteraction, awards, "ReceiveNanukAward");
+            Sub<CSubObjectiveStage>(trumpet.gameObject, 1).TargetStageName = "blow";
+            Sub<CSubObjectiveStage>(nanukObject.gameObject, 1).TargetStageName = "tame";
+
+            // Two crystals: both turned left light the bridge, only the first one its glow.
+            var crystalA = CrystalObject(level, "crystal_a", new Vector3(-3, 3.7f));
+            var crystalB = CrystalObject(level, "crystal_b", new Vector3(0, 3.7f));
+            var bridge = Build.SpriteObj("light_bridge", null, "light_bridge", new Vector3(-1.4f, 3.4f)).gameObject;
+            var glow = Build.SpriteObj("crystal_glow", null, "crystal_glow", new Vector3(-3, 4.6f)).gameObject;
+            bridge.SetActive(false);
+            glow.SetActive(false);
+            var crystals = Build.Obj("crystals").AddComponent<CrystalsStateMachine>();
+            crystals.ManagedObjects = new List<GameObject> { bridge, glow };
+            crystals.States = new List<CrystalStateMachineState>
+            {
+                CrystalsState(new[] { bridge }, (crystalA, Crystal.CrystalStates.LEFT), (crystalB, Crystal.CrystalStates.LEFT)),
+                CrystalsState(new[] { glow }, (crystalA, Crystal.CrystalStates.LEFT)),
+                CrystalsState(new GameObject[0]),
+            };
+            Build.Wire(crystals.States[0].OnStateActivated, awards, "ReceiveStarAward");
+            Build.Wire(crystals.States[0].OnStateActivated, hero, "MoveTo", bridge);
+
+            // The trader: each exchange counts toward the trade award.
+            var trader = Object<CChoiceObject>(level, "trader", new Vector3(3, 0.7f),
+                Stage("trade_wood", Res((level.Wood, 20)), Res((level.Gold, 10)), 1, work),
+                Stage("trade_food", Res((level.Food, 20)), Res((level.Mana, 10)), 1, work));
+            ChoiceMenu(trader, ("choice_trade_wood", false), ("choice_trade_food", false));
+            foreach (var stage in trader.Stages)
+                Build.Wire(stage.interaction.EndInteraction, awards, "AddTraderExchangeCollectable");
+
+            // The snowdrift on the road to the first crystal slows the workers who cross it.
+            var drift = Build.SpriteObj("snowdrift", null, "snowdrift", new Vector3(-3, 1.8f)).gameObject;
+            drift.AddComponent<BoxCollider2D>();
+            drift.AddComponent<SlowSource>();
+
+            // The troll cave sends a troll along its route (a hero fights it) until the hero wrecks it.
+            var troll = Enemy("troll", 2);
+            troll.transform.position = new Vector3(-6, 3.7f);
+            var cave = Object<CEnemyBuilding>(level, "troll_cave", new Vector3(-6, 3.7f),
+                Stage("destroy", Res(), Res(), 3, (E_PEOPLE_TYPE.E_HERO_BIG, "attack")));
+            cave.enemyPrefrab = troll;
+            cave.GetComponent<Graph>().points = new[] { new Vector3(0, -0.7f), new Vector3(0, -3.7f) }
+                .Select(p => new GraphVertice { point = p }).ToList();
+            Sub<CSubObjectiveStage>(cave.gameObject, 2).TargetStageName = "destroy";
+
+            // A countdown on the canvas, for the scripts to start.
+            Build.Text("Text", Build.Rect("countdown", level.Canvas, new Vector2(700, 420)).gameObject.AddComponent<CountDownTimer>().transform);
+
+            // The end: the heroes walk to the finish point, then dance.
+            var finish = Build.Obj("finish_point", null, new Vector3(-1.2f, -3.8f));
+            var finale = Chain("finale", 6, false, (unit, "SendBrothersToFinishPoint", finish, 1), (unit, "BrothersEndLevelDance", null, 0));
+            Build.Wire(config.EndLevelEvent, finale, "StartInteraction");
+        }
+
+        /// <summary>A ChainOfInteraction: one event a call (target.method(arg)), each with its share of fullTime.</summary>
+        public static ChainOfInteraction Chain(string name, float fullTime, bool loop, params (Object target, string method, object arg, float time)[] calls)
+        {
+            var chain = Build.Obj(name).AddComponent<ChainOfInteraction>();
+            chain.FullTime = fullTime;
+            chain.IsLoop = loop;
+            chain.Interactions = calls.Select(c =>
+            {
+                var call = new UnityEvent();
+                Build.Wire(call, c.target, c.method, c.arg);
+                return call;
+            }).ToArray();
+            chain.Times = calls.Select(c => c.time).ToArray();
+            return chain;
+        }
+
+        private static TeleportFeatures Teleport(GameObject go, E_PEOPLE_TYPE hero)
+        {
+            var teleport = go.AddComponent<TeleportFeatures>();
+            teleport.PeoplesType = new List<E_PEOPLE_TYPE> { hero };
+            return teleport;
+        }
+
+        // A crystal a worker turns left or right (a choice object; the Crystal is on its image).
+        private static Crystal CrystalObject(Level level, string name, Vector3 pos)
+        {
+            var obj = Object<CChoiceObject>(level, name, pos,
+                Stage("turn_left", Res(), Res(), 0.5f, (E_PEOPLE_TYPE.E_WORKER, "work")),
+                Stage("turn_right", Res(), Res(), 0.5f, (E_PEOPLE_TYPE.E_WORKER, "work")));
+            ChoiceMenu(obj, ("choice_left", false), ("choice_right", false));
+            var crystal = obj.transform.Find("image").gameObject.AddComponent<Crystal>();
+            crystal.Sprites = new[] { "right", "middle", "left" }.Select(s => Build.Sprite("crystal_" + s)).ToList();
+            Build.Wire(obj.Stages[0].interaction.EndInteraction, crystal, "TurnLeft");
+            Build.Wire(obj.Stages[1].interaction.EndInteraction, crystal, "TurnRight");
+            return crystal;
+        }
+
+        private static CrystalStateMachineState CrystalsState(GameObject[] shown, params (Crystal crystal, Crystal.CrystalStates state)[] conditions)
+        {
+            return new CrystalStateMachineState
+            {
+                CrystalStates = conditions.Select(c => new CrystalState { Crystal = c.crystal, State = c.state }).ToList(),
+                ActiveGameObjects = shown.ToList(),
+            };
+        }
+    }
+}
