@@ -302,7 +302,7 @@ namespace Play
         private static string SpriteName(Sprite sprite) => sprite == null ? "none"
             : sprite.name.Length > 0 ? sprite.name : "(" + F(sprite.rect.width) + "x" + F(sprite.rect.height) + ")";
 
-        private static string F(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
+        private static string F(float f) => (f + 0f).ToString("0.##", CultureInfo.InvariantCulture);
 
         /// <summary>An object's path, its position when not under a Canvas, and what it shows.</summary>
         public static string Describe(GameObject go)
@@ -321,6 +321,9 @@ namespace Play
                 var angles = go.transform.rotation.eulerAngles;
                 if (angles != Vector3.zero)
                     s.Append(" rotation=(" + F(angles.x) + ", " + F(angles.y) + ", " + F(angles.z) + ")");
+                var scale = go.transform.localScale;
+                if (scale != Vector3.one)
+                    s.Append(" scale=(" + F(scale.x) + ", " + F(scale.y) + ", " + F(scale.z) + ")");
             }
             var camera = Camera.main;
             if (camera != null && go.transform.position.z < camera.transform.position.z)
@@ -343,6 +346,10 @@ namespace Play
             var sr = go.GetComponent<SpriteRenderer>();
             if (sr != null && sr.enabled)
                 s.Append(" sprite=" + SpriteName(sr.sprite));
+            if (sr != null && sr.enabled && sr.sprite != null && sr.sprite.triangles.Length > 0)
+                s.Append(" triangles=" + sr.sprite.triangles.Length / 3);
+            if (sr != null && sr.enabled && sr.color.a < 1)
+                s.Append(" alpha=" + F(sr.color.a));
             // The tint a level object's hit material shows (HitImage highlights through it).
             if (sr != null && sr.enabled && sr.material.name.Contains("hit_material"))
             {
@@ -356,10 +363,18 @@ namespace Play
             foreach (var source in Own<AudioSource>(go))
                 if (source.isPlaying)
                     s.Append(" playing=" + source.clip.name);
-            // The state an Animator played last.
+            // An Animator's state played and the values the scripts set by name; a ScrollRect's velocity.
             var animator = go.GetComponent<Animator>();
             if (animator != null && animator.PlayedState != null)
                 s.Append(" state=" + animator.PlayedState);
+            if (animator != null)
+                foreach (var p in animator.NamedParameters)
+                    s.Append(" " + p.Key + "=" + (p.Value is float f ? F(f) : p.Value.ToString().ToLowerInvariant()));
+            if (animator != null && animator.avatar != null)
+                s.Append(" avatar=" + animator.avatar.name);
+            var scroll = go.GetComponent<ScrollRect>();
+            if (scroll != null && scroll.velocity != Vector2.zero)
+                s.Append(" velocity=(" + F(scroll.velocity.x) + ", " + F(scroll.velocity.y) + ")");
             var toggle = go.GetComponent<Toggle>();
             if (toggle != null)
                 s.Append(" isOn=" + (toggle.isOn ? "true" : "false"));

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using game;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Events;
+using UnityEngine.UI;
 using static Play.LevelScenes;
 
 namespace Play
@@ -12,7 +14,8 @@ namespace Play
     /// magic altar that makes the hero gold and calls a magic worker, tasks for the gold hero and for
     /// Heimdall, ice that the frost lays on the woodpile and the fishing hole, the ice dome, the
     /// Nanuk quest (trumpet, force place, Nanuk), two crystals, a trader, a brazier whose flare
-    /// breaks the ice, a snowdrift that slows workers and the troll cave that sends trolls.
+    /// breaks the ice, a snowdrift that slows workers and the troll cave that sends trolls; and the
+    /// scenery: movers, effects, shapes cut to their colliders, birds, the 3D background.
     /// </summary>
     public static class Level2Scene
     {
@@ -100,6 +103,10 @@ namespace Play
             flare.AddComponent<ParticleSystem>();
             flare.AddComponent<FlareRing>();
             flare.SetActive(false);
+            var torch = brazier.gameObject.AddComponent<CTorch>();
+            Darkness("darkness_1", brazier.transform, new Vector3(-1, 1.3f), 0.5f);
+            Darkness("darkness_2", brazier.transform, new Vector3(1.8f, 2.2f), 0.5f);
+            Build.Wire(brazier.OnArrival, torch, "LightUp");
             Build.Wire(brazier.OnArrival, flare, "SetActive", true);
             Build.Wire(brazier.OnArrival, brazier, "FinishWorking");
             Build.Wire(brazier.OnArrival, brazier, "set_InteractionDisabled", true);
@@ -117,6 +124,22 @@ namespace Play
             Build.Wire(domeBehavior.OnDomeBreak, Sub<CSubObjectiveManual>(dome, 0), "CompleteSubObjective");
             Build.Wire(domeBehavior.OnDomeBreak, awards, "ReceiveIglooAward");
             Build.Wire(domeBehavior.OnDomeBreak, hero, "MoveToAndRotateFace", dome);
+            var shards = Build.SpriteObj("dome_shards", null, "dome_shards", dome.transform.position).gameObject;
+            shards.AddComponent<Animator>().AddState("shatter", 1.5f);
+            shards.AddComponent<AnimationAutoDestroy>().delay = 0.5f;
+            shards.SetActive(false);
+            Build.Wire(domeBehavior.OnDomeBreak, shards, "SetActive", true);
+            var shake = GameObject.Find("Main Camera").AddComponent<CameraShakeBehavior>();
+            shake.Magnitude = 0.2f;
+            Build.Wire(domeBehavior.OnDomeBreak, Chain("quake", 1, false, (shake, "StartShaking", null, 1), (shake, "StopShaking", null, 0)), "StartInteraction");
+            // The tutorial arrow points at the dome until it breaks (under a fiftieth scale, as on a canvas).
+            var arrow = Build.Obj("tutorial_arrow", Build.Obj("hints").transform);
+            arrow.transform.parent.localScale = Vector3.one * 0.02f;
+            Build.SpriteObj("arrow", arrow.transform, "tutorial_arrow");
+            Build.Wire(config.StartLevelEvent, arrow, "SetActive", true);
+            Build.Wire(config.StartLevelEvent, arrow.AddComponent<CTutorialArrow>(), "Initialize", dome);
+            Build.Wire(domeBehavior.OnDomeBreak, arrow, "SetActive", false);
+            arrow.SetActive(false);
 
             // The Nanuk quest: the trumpet lifts the force place's dome for a while; the hero fights
             // Nanuk there for his fang, with which Nanuk is tamed.
@@ -130,8 +153,8 @@ namespace Play
                 Stage("tame", Res((fang, 1)), Res(), 2, (E_PEOPLE_TYPE.E_HERO_BIG, "work")));
             Build.Set(nanukObject, "dangerWeight", 1);
             var nanukAnimator = nanukObject.GetComponentInChildren<Animator>();
-            nanukAnimator.AddState("Idle");
-            nanukAnimator.AddState("attack");
+            nanukAnimator.AddState("Idle", 1, new RandomNextAnimation { probabilities = new List<float> { 1, 2, 1 } });
+            nanukAnimator.AddState("attack", 1, new StartRandomSetting(), new ChangeAvatar { avatar_death = new Avatar { name = "nanuk_rage" } });
             var nanuk = nanukObject.gameObject.AddComponent<Nanuk>();
             nanuk.hero_type = E_PEOPLE_TYPE.E_NANUK;
             nanuk.invisible_wait_state = false;
@@ -144,6 +167,9 @@ namespace Play
             quest.TrumpetRepeatPrice = Res((level.Food, 20));
             quest.TrumpetTimeout = 30;
             Build.Wire(trumpet.Stages[0].interaction.EndInteraction, quest, "OnTrumpetUsed");
+            var fog = Build.SpriteObj("fog", null, "fog", new Vector3(6, -1.2f)).gameObject.AddComponent<FadeOutBehavior>();
+            fog.FadeOutTime = 2;
+            Build.Wire(trumpet.Stages[0].interaction.EndInteraction, fog, "FadeOut");
             Build.Wire(forcePlace.Stages[0].interaction.StartInteraction, quest, "OnForceplaceUsed");
             Build.Wire(nanukObject.Stages[0].interaction.EndInteraction, quest, "CompleteQuest");
             Build.Wire(nanukObject.Stages[0].interaction.EndInteraction, awards, "ReceiveNanukAward");
@@ -167,6 +193,17 @@ namespace Play
             };
             Build.Wire(crystals.States[0].OnStateActivated, awards, "ReceiveStarAward");
             Build.Wire(crystals.States[0].OnStateActivated, hero, "MoveTo", bridge);
+            // The dial over the first crystal turns with it, between its two buttons.
+            var dialBase = crystalA.transform.parent;
+            Build.Obj("Button<", dialBase, new Vector3(-0.8f, 1.2f));
+            Build.Obj("Button|", dialBase, new Vector3(0.8f, 1.2f));
+            var dial = Build.SpriteObj("dial", dialBase, "crystal_dial", new Vector3(0, 1.2f)).gameObject;
+            Build.Obj("left", dial.transform);
+            Build.Obj("right", dial.transform);
+            var dialAnimator = dial.AddComponent<MiddleImageAnimator>();
+            Build.Set(dialAnimator, "RotationSpeed", 2f);
+            Build.Wire(dialBase.GetComponent<CChoiceObject>().Stages[0].interaction.EndInteraction, dialAnimator, "SetFirstState", 0);
+            Build.Wire(dialBase.GetComponent<CChoiceObject>().Stages[1].interaction.EndInteraction, dialAnimator, "SetFirstState", 2);
 
             // The trader: each exchange counts toward the trade award.
             var trader = Object<CChoiceObject>(level, "trader", new Vector3(3, 0.7f),
@@ -194,10 +231,116 @@ namespace Play
             // A countdown on the canvas, for the scripts to start.
             Build.Text("Text", Build.Rect("countdown", level.Canvas, new Vector2(700, 420)).gameObject.AddComponent<CountDownTimer>().transform);
 
+            Scenery(level);
+
             // The end: the heroes walk to the finish point, then dance.
             var finish = Build.Obj("finish_point", null, new Vector3(-1.2f, -3.8f));
             var finale = Chain("finale", 6, false, (unit, "SendBrothersToFinishPoint", finish, 1), (unit, "BrothersEndLevelDance", null, 0));
             Build.Wire(config.EndLevelEvent, finale, "StartInteraction");
+        }
+
+        // The scenery: the raven flies round its perches calling, the sled rides once and the vane
+        // turns after it; the totem, the aurora, the ice wall, the birds, the 3D background with its
+        // water, and the view the arrows scroll, opened by its toggle.
+        private static void Scenery(Level level)
+        {
+            var start = level.Config.StartLevelEvent;
+            var raven = Build.SpriteObj("raven", null, "raven", new Vector3(-8, 4.6f)).gameObject;
+            var flying = raven.AddComponent<Moover>();
+            flying.speed = 4;
+            var caw = raven.AddComponent<AnimationAudioHelper>();
+            caw.AudioClips = new List<AudioClip> { new AudioClip { name = "raven_caw" } };
+            var perches = Marks("perch_", new Vector3(-8, 4.6f), new Vector3(-2, 4.2f), new Vector3(4, 4.6f), new Vector3(8, 4));
+            Build.Wire(start, Chain("raven_flight", 20, true, (flying, "FlyTo", perches[1], 1), (caw, "StartSound", 0, 0),
+                (flying, "RotationFlyToZ", perches[2], 1), (flying, "FlyToZ", perches[3], 1), (flying, "RotationFlyTo", perches[0], 1)), "StartInteraction", 20f);
+
+            var sled = Build.SpriteObj("sled", null, "sled", new Vector3(-8, -4.6f)).gameObject;
+            var sliding = sled.AddComponent<Moover>();
+            sliding.speed = 2;
+            var jumping = sled.AddComponent<TransformMoover>();
+            jumping.Speed = 2;
+            sled.AddComponent<MoveCurves>();
+            var vane = Build.SpriteObj("weather_vane", null, "weather_vane", new Vector3(8, -4.6f)).gameObject.AddComponent<Moover>();
+            vane.speed = 90;
+            var stops = Marks("stop_", new Vector3(-8, -4.6f), new Vector3(-3, -4.6f), new Vector3(1, -4.2f), new Vector3(5, -4.6f));
+            Build.Wire(start, Chain("sled_ride", 16, false, (sliding, "MoveTo", stops[1], 1), (vane, "RotationTo", stops[1], 0),
+                (sliding, "MoveToZ", stops[2], 1), (jumping, "JumpTo", stops[3], 1), (jumping, "MoveTo", stops[0], 1)), "StartInteraction", 16f);
+
+            var totem = Build.Obj("totem", null, new Vector3(-7.5f, 1.8f));
+            var totemImage = HitImage(totem.transform, "totem");
+            OnPointer(totem, EventTriggerType.PointerEnter, totemImage, "Highlight", Color.white);
+            OnPointer(totem, EventTriggerType.PointerEnter, totemImage, "JumpEffect");
+            OnPointer(totem, EventTriggerType.PointerExit, totemImage, "SetNormalColor");
+
+            var aurora = Build.SpriteObj("aurora", null, "aurora_1", new Vector3(0, 5)).gameObject.AddComponent<CImageHolder>();
+            aurora.Sprites = Enumerable.Range(1, 4).Select(i => Build.Sprite("aurora_" + i)).ToList();
+            Build.Wire(start, aurora, "AutoUpdate", 6f);
+
+            var wall = Build.SpriteObj("ice_wall", null, "ice_wall", new Vector3(-7.5f, -1.2f));
+            var wallShape = wall.gameObject.AddComponent<Wall>();
+            wallShape.spriteRenderer = wall;
+            wallShape.polygonCollider = wall.gameObject.AddComponent<PolygonCollider2D>();
+            wallShape.polygonCollider.points = Shape(1);
+
+            Build.Set(Build.SpriteObj("bird", Build.Obj("birds").transform, "bird").gameObject.AddComponent<BaseBird>(), "_speed", 2f);
+            Build.SpriteObj("eagle", null, "eagle").gameObject.AddComponent<CBird_3D>().speed = 3;
+            var background = Build.Obj("bg", null, new Vector3(0, 0, 20));
+            background.AddComponent<BG>();
+            var bg3d = Build.Obj("bg_3d", background.transform);
+            Build.Obj("BG Camera", bg3d.transform, new Vector3(0, 0, -30)).AddComponent<Camera>();
+            var water = Build.Obj("water", bg3d.transform, new Vector3(0, -4.5f));
+            water.AddComponent<Renderer>();
+            water.AddComponent<BGWaterAnimator>().AnimationTextures = Enumerable.Range(1, 4).Select(i => new Texture2D(4, 4) { name = "water_" + i }).ToArray();
+            bg3d.SetActive(false);
+
+            var view = Build.Image("view", level.Canvas, "view_frame").gameObject;
+            view.AddComponent<ScrollRect>();
+            Build.Image("panorama", view.transform, "panorama");
+            var move = view.AddComponent<MoveImage>();
+            foreach (var (side, method) in new[] { ("left", "LeftMove"), ("right", "RightMove"), ("up", "UpMove"), ("down", "DownMove") })
+            {
+                var arrow = Build.Image(side, view.transform, "arrow_" + side).gameObject;
+                OnPointer(arrow, EventTriggerType.PointerEnter, move, method);
+                OnPointer(arrow, EventTriggerType.PointerExit, move, "StopMove");
+            }
+            view.SetActive(false);
+            var toggle = Build.Toggle<ToggleSpriteSwap>("view_toggle", level.Canvas);
+            toggle.StateOnSprite = Build.Sprite("toggle_on");
+            Build.Wire(toggle.onValueChanged, view, "SetActive");
+        }
+
+        private static Transform[] Marks(string name, params Vector3[] positions)
+        {
+            return positions.Select((p, i) => Build.Obj(name + i, null, p).transform).ToArray();
+        }
+
+        /// <summary>A concave hexagon (two notches), scaled: the shape the darkness and the ice wall are cut to.</summary>
+        public static Vector2[] Shape(float scale)
+        {
+            return new[] { new Vector2(-2, -1.2f), new Vector2(0, -0.4f), new Vector2(2, -1.2f), new Vector2(1.6f, 1), new Vector2(0, 0.6f), new Vector2(-1.4f, 1.1f) }
+                .Select(p => p * scale).ToArray();
+        }
+
+        // A patch of darkness the torch drives away, its sprite cut to its polygon collider.
+        private static void Darkness(string name, Transform parent, Vector3 pos, float scale)
+        {
+            var image = Build.Obj(name, parent, pos).AddComponent<SpriteRenderer>();
+            image.sprite = Sprite.Create(new Texture2D(512, 288), new UnityEngine.Rect(0, 0, 512, 288), new Vector2(0.5f, 0.5f));
+            image.sprite.name = "darkness";
+            image.enabled = false;
+            var darkness = image.gameObject.AddComponent<Darkness>();
+            darkness.spriteRenderer = image;
+            darkness.polygonCollider = image.gameObject.AddComponent<PolygonCollider2D>();
+            darkness.polygonCollider.points = Shape(scale);
+        }
+
+        // An EventTrigger entry on go calling target.method(arg).
+        private static void OnPointer(GameObject go, EventTriggerType type, Object target, string method, object arg = null)
+        {
+            var trigger = go.GetComponent<EventTrigger>() != null ? go.GetComponent<EventTrigger>() : go.AddComponent<EventTrigger>();
+            var entry = new EventTrigger.Entry { eventID = type };
+            Build.Wire(entry.callback, target, method, arg);
+            trigger.triggers.Add(entry);
         }
 
         /// <summary>A ChainOfInteraction: one event a call (target.method(arg)), each with its share of fullTime.</summary>

@@ -10,7 +10,7 @@ namespace Tests
 {
     public class AwardsTests
     {
-        private static List<AwardType> Received()
+        internal static List<AwardType> Received()
         {
             var received = new List<AwardType>();
             GameController.Instance.GetAwardsController().OnAwardReceived.AddListener(a => received.Add(a.Type));

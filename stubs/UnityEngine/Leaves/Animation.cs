@@ -41,6 +41,7 @@ namespace UnityEngine
 
         private List<State> _states = new List<State>();
         private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
+        private readonly Dictionary<int, string> _names = new Dictionary<int, string>();
         private int? _played;
 
         public float speed { get; set; } = 1f;
@@ -56,9 +57,14 @@ namespace UnityEngine
             return (int)hash;
         }
 
-        // Host only: gives the animator a state (the first one is where it starts) and the behaviours on it.
-        public void AddState(string name, float length = 1f, params StateMachineBehaviour[] behaviours) =>
+        // Host only: gives the animator a state (the first one is where it starts) and the behaviours on it,
+        // which wake (Awake) with their fields set, as the engine's instances of a controller's behaviours do.
+        public void AddState(string name, float length = 1f, params StateMachineBehaviour[] behaviours)
+        {
             _states.Add(new State { name = name, length = length, behaviours = new List<StateMachineBehaviour>(behaviours) });
+            foreach (var b in behaviours)
+                b.GetType().GetMethod("Awake", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.Invoke(b, null);
+        }
 
         private State Find(int hash) => _states.Find(s => StringToHash(s.name) == hash);
         private int CurrentHash => _played ?? (_states.Count > 0 ? StringToHash(_states[0].name) : 0);
@@ -81,13 +87,28 @@ namespace UnityEngine
                 b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
         }
 
-        // Host only (show): the state last played.
+        // Host only (show): the state last played, and the parameters the scripts set by name.
         public string PlayedState => _played == null ? null : Find(_played.Value)?.name;
+        public IEnumerable<KeyValuePair<string, object>> NamedParameters
+        {
+            get
+            {
+                foreach (var p in _names)
+                    yield return new KeyValuePair<string, object>(p.Value, _parameters[p.Key]);
+            }
+        }
 
-        public void SetBool(string name, bool value) => _parameters[StringToHash(name)] = value;
+        private void Set(string name, object value)
+        {
+            var id = StringToHash(name);
+            _names[id] = name;
+            _parameters[id] = value;
+        }
+
+        public void SetBool(string name, bool value) => Set(name, value);
         public void SetFloat(int id, float value) => _parameters[id] = value;
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
-        public void SetInteger(string name, int value) => _parameters[StringToHash(name)] = value;
+        public void SetFloat(string name, float value) => Set(name, value);
+        public void SetInteger(string name, int value) => Set(name, value);
         public void SetTrigger(int id) => _parameters[id] = true;
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
     }

@@ -168,8 +168,17 @@ namespace UnityEngine
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
             new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
 
+        private Vector2[] _vertices = new Vector2[0];
+        private ushort[] _triangles = new ushort[0];
+
+        // The mesh in local units (rect space less the pivot, over pixelsPerUnit) and its triangles, as OverrideGeometry set them.
+        public Vector2[] vertices => Array.ConvertAll(_vertices, v => new Vector2((v.x - pivot.x) / pixelsPerUnit, (v.y - pivot.y) / pixelsPerUnit));
+        public ushort[] triangles => (ushort[])_triangles.Clone();
+
         public void OverrideGeometry(Vector2[] vertices, ushort[] triangles)
         {
+            _vertices = (Vector2[])vertices.Clone();
+            _triangles = (ushort[])triangles.Clone();
         }
     }
 }

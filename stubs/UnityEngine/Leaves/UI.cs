@@ -150,6 +150,15 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         public Vector2 velocity { get; set; }
+        public float decelerationRate { get; set; } = 0.135f;
+
+        // Left alone, the velocity dies down (inertia), as the engine's does.
+        private void LateUpdate()
+        {
+            velocity *= Mathf.Pow(decelerationRate, Time.unscaledDeltaTime);
+            if (velocity.magnitude < 1f)
+                velocity = Vector2.zero;
+        }
     }
 }
 
