@@ -136,6 +136,8 @@ namespace Play
                 var selectable = target.GetComponent<Selectable>();
                 var handlers = Own<IPointerClickHandler>(target);
                 var ui = handlers.Length > 0 || selectable is Button || selectable is Toggle;
+                if (!ui)
+                    go = Hit(go);
                 Input.SetMouseButton(0, true);
                 FrameWith(() => { if (!ui && go) go.SendMessage("OnMouseDown"); });
                 Input.SetMouseButton(0, false);
@@ -181,6 +183,18 @@ namespace Play
                     go.SendMessage("OnMouseExit");
             }
             EngineHost.Frame();
+        }
+
+        // The pointer over a collider's object hits the nearest collider there, as the engine's raycast does (ice over an object).
+        private static GameObject Hit(GameObject go)
+        {
+            var p = go.transform.position;
+            if (go.GetComponent<Collider2D>() == null)
+                return go;
+            var front = UnityEngine.Object.FindObjectsOfType<Collider2D>()
+                .Where(c => c.enabled && c.transform.position.z < p.z - 0.01f && c.bounds.min.x <= p.x && p.x <= c.bounds.max.x && c.bounds.min.y <= p.y && p.y <= c.bounds.max.y)
+                .OrderBy(c => c.transform.position.z).FirstOrDefault();
+            return front != null ? front.gameObject : go;
         }
 
         // One frame in which before runs where the engine sends mouse events: after input, before Update.
@@ -288,7 +302,7 @@ namespace Play
         private static string SpriteName(Sprite sprite) => sprite == null ? "none"
             : sprite.name.Length > 0 ? sprite.name : "(" + F(sprite.rect.width) + "x" + F(sprite.rect.height) + ")";
 
-        private static string F(float f) => f.ToString("0.##", CultureInfo.InvariantCulture);
+        private static string F(float f) => (f + 0f).ToString("0.##", CultureInfo.InvariantCulture);
 
         /// <summary>An object's path, its position when not under a Canvas, and what it shows.</summary>
         public static string Describe(GameObject go)
@@ -307,6 +321,9 @@ namespace Play
                 var angles = go.transform.rotation.eulerAngles;
                 if (angles != Vector3.zero)
                     s.Append(" rotation=(" + F(angles.x) + ", " + F(angles.y) + ", " + F(angles.z) + ")");
+                var scale = go.transform.localScale;
+                if (scale != Vector3.one)
+                    s.Append(" scale=(" + F(scale.x) + ", " + F(scale.y) + ", " + F(scale.z) + ")");
             }
             var camera = Camera.main;
             if (camera != null && go.transform.position.z < camera.transform.position.z)
@@ -329,6 +346,12 @@ namespace Play
             var sr = go.GetComponent<SpriteRenderer>();
             if (sr != null && sr.enabled)
                 s.Append(" sprite=" + SpriteName(sr.sprite));
+            if (sr != null && sr.enabled && (sr.color.r < 1 || sr.color.g < 1 || sr.color.b < 1))
+                s.Append(" color=(" + F(sr.color.r) + ", " + F(sr.color.g) + ", " + F(sr.color.b) + ")");
+            if (sr != null && sr.enabled && sr.color.a < 1)
+                s.Append(" alpha=" + F(sr.color.a));
+            if (sr != null && sr.enabled && sr.sprite != null && sr.sprite.triangles.Length > 0)
+                s.Append(" triangles=" + sr.sprite.triangles.Length / 3);
             // The tint a level object's hit material shows (HitImage highlights through it).
             if (sr != null && sr.enabled && sr.material.name.Contains("hit_material"))
             {
@@ -342,13 +365,20 @@ namespace Play
             foreach (var source in Own<AudioSource>(go))
                 if (source.isPlaying)
                     s.Append(" playing=" + source.clip.name);
-            if (sr != null && sr.enabled && (sr.color.r < 1 || sr.color.g < 1 || sr.color.b < 1))
-                s.Append(" color=(" + F(sr.color.r) + ", " + F(sr.color.g) + ", " + F(sr.color.b) + ")");
-            if (sr != null && sr.enabled && sr.color.a < 1)
-                s.Append(" alpha=" + F(sr.color.a));
+            // An enabled Animator, the state it played and the values the scripts set by name; a ScrollRect's velocity.
             var animator = go.GetComponent<Animator>();
             if (animator != null && animator.enabled)
                 s.Append(" animating");
+            if (animator != null && animator.PlayedState != null)
+                s.Append(" state=" + animator.PlayedState);
+            if (animator != null)
+                foreach (var p in animator.NamedParameters)
+                    s.Append(" " + p.Key + "=" + (p.Value is float f ? F(f) : p.Value.ToString().ToLowerInvariant()));
+            if (animator != null && animator.avatar != null)
+                s.Append(" avatar=" + animator.avatar.name);
+            var scroll = go.GetComponent<ScrollRect>();
+            if (scroll != null && scroll.velocity != Vector2.zero)
+                s.Append(" velocity=(" + F(scroll.velocity.x) + ", " + F(scroll.velocity.y) + ")");
             var toggle = go.GetComponent<Toggle>();
             if (toggle != null)
                 s.Append(" isOn=" + (toggle.isOn ? "true" : "false"));
