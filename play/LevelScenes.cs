@@ -117,6 +117,7 @@ namespace Play
             fire.InteractionDisabledTooltip = "signal_fire_lit";
 
             HelpScroll(level, "help_scroll", new Vector3(-8, 1.5f), "help_scroll_1");
+            Build.Obj("BG Camera").AddComponent<Camera>();                             // the cheats' key 0 refreshes it
             Owl("owl", new Vector3(6, 2), "owl_1");
 
             // The wolves' wood: mushrooms on a road where a wolf patrols, the hero fights it.
@@ -288,7 +289,6 @@ namespace Play
             simple.SetActive(false);
             InGameMenu(canvas);
             canvas.gameObject.AddComponent<CLevelCheats>().cheatsResources = baseResources;
-            Build.Obj("BG Camera").AddComponent<Camera>();
 
             // The result: the level's name, the time, three medals, continue and replay.
             var result = Build.Image("level_result", canvas, "result_bg").gameObject.AddComponent<CLevelResult>();
