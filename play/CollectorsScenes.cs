@@ -153,13 +153,8 @@ namespace Play
             Build.Image("Image", prefab.transform);
             foreach (var child in new[] { "name", "text", "result" })
                 Build.Text(child, prefab.transform);
-            var trigger = prefab.AddComponent<EventTrigger>();
-            foreach (var (id, method) in new[] { (EventTriggerType.PointerEnter, "MouseOver"), (EventTriggerType.PointerExit, "MouseExit") })
-            {
-                var entry = new EventTrigger.Entry { eventID = id };
-                Build.Wire(entry.callback, award, method);
-                trigger.triggers.Add(entry);
-            }
+            Build.OnPointer(prefab, EventTriggerType.PointerEnter, award, "MouseOver");
+            Build.OnPointer(prefab, EventTriggerType.PointerExit, award, "MouseExit");
             panel.AddComponent<AwardsPanel>().AwardPanelPrefab = award;
             return panel;
         }

@@ -241,9 +241,8 @@ namespace Play
         public static GameObject Find(string path)
         {
             var parts = path.Split(new[] { '/' }, 2);
-            var nth = Regex.Match(parts[0], @"^(.+)\[(\d+)\]$");
-            var name = nth.Success ? nth.Groups[1].Value : parts[0];
-            var skip = nth.Success ? int.Parse(nth.Groups[2].Value, CultureInfo.InvariantCulture) : 0;
+            var (name, n) = Nth(parts[0]);
+            var skip = name == parts[0] ? 0 : n;
             GameObject inactive = null;
             foreach (var root in Roots())
             {
@@ -264,14 +263,19 @@ namespace Play
             return inactive;
         }
 
+        // "name[n]" as the name and n; a plain name is the first (1).
+        private static (string name, int n) Nth(string part)
+        {
+            var m = Regex.Match(part, @"^(.+)\[(\d+)\]$");
+            return m.Success ? (m.Groups[1].Value, int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)) : (part, 1);
+        }
+
         // Transform.Find's path walk, where "name[N]" is the N-th of several children of that name.
         private static Transform Descend(Transform t, string path)
         {
             foreach (var part in path.Split('/'))
             {
-                var bracket = part.EndsWith("]") ? part.LastIndexOf('[') : -1;
-                var name = bracket < 0 ? part : part.Substring(0, bracket);
-                var n = bracket < 0 ? 1 : int.Parse(part.Substring(bracket + 1, part.Length - bracket - 2), CultureInfo.InvariantCulture);
+                var (name, n) = Nth(part);
                 t = t.Cast<Transform>().Where(c => c.name == name).Skip(n - 1).FirstOrDefault();
                 if (t == null)
                     return null;
@@ -304,6 +308,12 @@ namespace Play
 
         private static string F(float f) => (f + 0f).ToString("0.##", CultureInfo.InvariantCulture);
 
+        private static string Triple(float x, float y, float z) => "(" + F(x) + ", " + F(y) + ", " + F(z) + ")";
+
+        // A colour's part of a line: its red, green and blue unless white, its alpha below 1.
+        private static string Colour(Color c) =>
+            (c.r < 1 || c.g < 1 || c.b < 1 ? " color=" + Triple(c.r, c.g, c.b) : "") + (c.a < 1 ? " alpha=" + F(c.a) : "");
+
         /// <summary>An object's path, its position when not under a Canvas, and what it shows.</summary>
         public static string Describe(GameObject go)
         {
@@ -317,13 +327,13 @@ namespace Play
             if (!canvas)
             {
                 var pos = go.transform.position;
-                s.Append(" (" + F(pos.x) + ", " + F(pos.y) + ", " + F(pos.z) + ")");
+                s.Append(" " + Triple(pos.x, pos.y, pos.z));
                 var angles = go.transform.rotation.eulerAngles;
                 if (angles != Vector3.zero)
-                    s.Append(" rotation=(" + F(angles.x) + ", " + F(angles.y) + ", " + F(angles.z) + ")");
+                    s.Append(" rotation=" + Triple(angles.x, angles.y, angles.z));
                 var scale = go.transform.localScale;
                 if (scale != Vector3.one)
-                    s.Append(" scale=(" + F(scale.x) + ", " + F(scale.y) + ", " + F(scale.z) + ")");
+                    s.Append(" scale=" + Triple(scale.x, scale.y, scale.z));
             }
             var camera = Camera.main;
             if (camera != null && go.transform.position.z < camera.transform.position.z)
@@ -339,24 +349,18 @@ namespace Play
                     s.Append(" fill=" + F(image.fillAmount));
             }
             var graphic = go.GetComponent<Graphic>();
-            if (graphic != null && graphic.enabled && graphic.color.a < 1)
-                s.Append(" alpha=" + F(graphic.color.a));
-            if (graphic != null && graphic.enabled && (graphic.color.r < 1 || graphic.color.g < 1 || graphic.color.b < 1))
-                s.Append(" color=(" + F(graphic.color.r) + ", " + F(graphic.color.g) + ", " + F(graphic.color.b) + ")");
+            if (graphic != null && graphic.enabled)
+                s.Append(Colour(graphic.color));
             var sr = go.GetComponent<SpriteRenderer>();
             if (sr != null && sr.enabled)
-                s.Append(" sprite=" + SpriteName(sr.sprite));
-            if (sr != null && sr.enabled && (sr.color.r < 1 || sr.color.g < 1 || sr.color.b < 1))
-                s.Append(" color=(" + F(sr.color.r) + ", " + F(sr.color.g) + ", " + F(sr.color.b) + ")");
-            if (sr != null && sr.enabled && sr.color.a < 1)
-                s.Append(" alpha=" + F(sr.color.a));
+                s.Append(" sprite=" + SpriteName(sr.sprite) + Colour(sr.color));
             if (sr != null && sr.enabled && sr.sprite != null && sr.sprite.triangles.Length > 0)
                 s.Append(" triangles=" + sr.sprite.triangles.Length / 3);
             // The tint a level object's hit material shows (HitImage highlights through it).
             if (sr != null && sr.enabled && sr.material.name.Contains("hit_material"))
             {
                 var tint = sr.material.GetColor(Shader.PropertyToID("_TintColor"));
-                s.Append(" tint=(" + F(tint.r) + ", " + F(tint.g) + ", " + F(tint.b) + ")");
+                s.Append(" tint=" + Triple(tint.r, tint.g, tint.b));
             }
             var renderer = go.GetComponent<Renderer>();
             var texture = renderer != null && !(renderer is SpriteRenderer) && renderer.enabled ? renderer.material.mainTexture : null;

@@ -40,7 +40,7 @@ namespace Play
                 new Vector2(-3, 0), new Vector2(-3, 3), new Vector2(0, 0), new Vector2(3, 0), new Vector2(6, 0),
                 new Vector2(3, 3), new Vector2(6, 3), new Vector2(0, 3), new Vector2(-6, 0), new Vector2(-6, 3),
             }, (0, 1), (1, 2), (2, 3), (3, 4), (1, 5), (5, 6), (6, 12), (2, 7), (3, 8), (4, 9), (8, 10), (10, 11), (5, 13), (13, 14));
-            var unit = House(level, new Vector3(-7, -3.5f), new Vector3(-6, -3), 2);
+            var unit = House(new Vector3(-7, -3.5f), new Vector3(-6, -3), 2);
             var hero = unit.transform.Find("hero").GetComponent<CHero>();
             hero.invisible_wait_state = false;
             hero.UpgradedSprite = Build.Sprite("hero_big_gold");
@@ -50,7 +50,7 @@ namespace Play
 
             // The magic altar: the hero vanishes into its light and comes back gold; or a magic worker.
             var work = (E_PEOPLE_TYPE.E_WORKER, "work");
-            var altar = Object<CChoiceObject>(level, "MagickAltar", new Vector3(-3, -2.3f),
+            var altar = Object<CChoiceObject>("MagickAltar", new Vector3(-3, -2.3f),
                 Stage("bless", Res((level.Mana, 10)), Res(), 2, (E_PEOPLE_TYPE.E_HERO_BIG, "work")),
                 Stage("summon", Res((level.Gold, 10)), Res(), 1, work));
             ChoiceMenu(altar, ("choice_bless", true), ("choice_summon", true));
@@ -62,15 +62,15 @@ namespace Play
             Build.Wire(altar.Stages[1].interaction.EndInteraction, altar, "AddMagicWorker");
 
             // Only the gold hero breaks the rune stone, which raises the wood income.
-            var rune = Object<CObstacle>(level, "rune_stone", new Vector3(0, -2.3f),
+            var rune = Object<CObstacle>("rune_stone", new Vector3(0, -2.3f),
                 Stage("break", Res(), Res((level.Stone, 10)), 2, (E_PEOPLE_TYPE.E_HERO_BIG_GOLD, "hammer")));
             var profit = rune.gameObject.AddComponent<ResourseProfitChanger>();
             profit.Resourse = level.Wood;
             Build.Wire(rune.Stages[0].interaction.EndInteraction, profit, "AddBonusIncomeResource", 5);
             Build.Wire(rune.Stages[0].interaction.EndInteraction, profit, "AddBonusIncomePercent", 50);
             var heimdall = (E_PEOPLE_TYPE.E_HAIMDALL, "work");
-            Object<CObstacle>(level, "bifrost", new Vector3(-6, 0.7f), Stage("cross", Res(), Res(), 1, heimdall));
-            Object<CChoiceObject>(level, "HeimdallAltar", new Vector3(6, 3.7f), Stage("call", Res(), Res(), 1, heimdall));
+            Object<CObstacle>("bifrost", new Vector3(-6, 0.7f), Stage("cross", Res(), Res(), 1, heimdall));
+            Object<CChoiceObject>("HeimdallAltar", new Vector3(6, 3.7f), Stage("call", Res(), Res(), 1, heimdall));
 
             // Ice: the frost freezes the woodpile, then the fishing hole, every half minute.
             var ice = Build.Prefab("ice");
@@ -81,9 +81,9 @@ namespace Play
             particles.AddComponent<ParticleSystem>();
             Build.Set(iceBlock, "iceParticles", particles);
             Build.Set(iceBlock, "iceBreakSound", new AudioClip { name = "ice_break" });
-            var woodpile = Object<CRepeatable>(level, "woodpile", new Vector3(-3, 0.7f), Stage("chop", Res(), Res((level.Wood, 10)), 1, work));
+            var woodpile = Object<CRepeatable>("woodpile", new Vector3(-3, 0.7f), Stage("chop", Res(), Res((level.Wood, 10)), 1, work));
             woodpile.repeatTimes = 20;
-            var fishHole = Object<CResource>(level, "fish_hole", new Vector3(0, 0.7f),
+            var fishHole = Object<CResource>("fish_hole", new Vector3(0, 0.7f),
                 Stage("fish", Res(), Res((level.Food, 15)), 1, (E_PEOPLE_TYPE.E_WORKER, "search")));
             var fishing = Build.Obj("ice_fishing").AddComponent<CooldownObjectsController>();
             fishing.ManagedObjects = new List<CInteractableObject> { fishHole };
@@ -96,7 +96,7 @@ namespace Play
             Build.Wire(config.StartLevelEvent, frost, "StartInteraction", 30f);
 
             // The brazier: once lit, its flare ring grows and breaks the ice it reaches.
-            var brazier = Object<CTriggerInteractable>(level, "brazier", new Vector3(6, 0.7f), Stage("light", Res(), Res(), 0, work));
+            var brazier = Object<CTriggerInteractable>("brazier", new Vector3(6, 0.7f), Stage("light", Res(), Res(), 0, work));
             brazier.InteractionDisabledTooltip = "brazier_lit";
             var flare = Build.Obj("flare_ring", brazier.transform);
             flare.AddComponent<CircleCollider2D>().isTrigger = true;
@@ -144,12 +144,12 @@ namespace Play
             // The Nanuk quest: the trumpet lifts the force place's dome for a while; the hero fights
             // Nanuk there for his fang, with which Nanuk is tamed.
             var fang = Build.Sprite("nanuk_fang");
-            var trumpet = Object<CRepairable>(level, "trumpet", new Vector3(3, -2.3f), Stage("blow", Res(), Res(), 1, work));
-            var forcePlace = Object<CRepairable>(level, "force_place", new Vector3(6, -2.3f),
+            var trumpet = Object<CRepairable>("trumpet", new Vector3(3, -2.3f), Stage("blow", Res(), Res(), 1, work));
+            var forcePlace = Object<CRepairable>("force_place", new Vector3(6, -2.3f),
                 Stage("fight", Res(), Res((fang, 1)), 5, (E_PEOPLE_TYPE.E_HERO_BIG, "attack")));
             forcePlace.InteractionDisabledTooltip = "force_place_closed";
             Build.Obj("nanuk_position", forcePlace.transform, new Vector3(0.5f, -0.7f));
-            var nanukObject = Object<CObstacle>(level, "nanuk", new Vector3(3, 3),
+            var nanukObject = Object<CObstacle>("nanuk", new Vector3(3, 3),
                 Stage("tame", Res((fang, 1)), Res(), 2, (E_PEOPLE_TYPE.E_HERO_BIG, "work")));
             Build.Set(nanukObject, "dangerWeight", 1);
             var nanukAnimator = nanukObject.GetComponentInChildren<Animator>();
@@ -177,8 +177,8 @@ namespace Play
             Sub<CSubObjectiveStage>(nanukObject.gameObject, 1).TargetStageName = "tame";
 
             // Two crystals: both turned left light the bridge, only the first one its glow.
-            var crystalA = CrystalObject(level, "crystal_a", new Vector3(-3, 3.7f));
-            var crystalB = CrystalObject(level, "crystal_b", new Vector3(0, 3.7f));
+            var crystalA = CrystalObject("crystal_a", new Vector3(-3, 3.7f));
+            var crystalB = CrystalObject("crystal_b", new Vector3(0, 3.7f));
             var bridge = Build.SpriteObj("light_bridge", null, "light_bridge", new Vector3(-1.4f, 3.4f)).gameObject;
             var glow = Build.SpriteObj("crystal_glow", null, "crystal_glow", new Vector3(-3, 4.6f)).gameObject;
             bridge.SetActive(false);
@@ -206,7 +206,7 @@ namespace Play
             Build.Wire(dialBase.GetComponent<CChoiceObject>().Stages[1].interaction.EndInteraction, dialAnimator, "SetFirstState", 2);
 
             // The trader: each exchange counts toward the trade award.
-            var trader = Object<CChoiceObject>(level, "trader", new Vector3(3, 0.7f),
+            var trader = Object<CChoiceObject>("trader", new Vector3(3, 0.7f),
                 Stage("trade_wood", Res((level.Wood, 20)), Res((level.Gold, 10)), 1, work),
                 Stage("trade_food", Res((level.Food, 20)), Res((level.Mana, 10)), 1, work));
             ChoiceMenu(trader, ("choice_trade_wood", false), ("choice_trade_food", false));
@@ -221,7 +221,7 @@ namespace Play
             // The troll cave sends a troll along its route (a hero fights it) until the hero wrecks it.
             var troll = Enemy("troll", 2);
             troll.transform.position = new Vector3(-6, 3.7f);
-            var cave = Object<CEnemyBuilding>(level, "troll_cave", new Vector3(-6, 3.7f),
+            var cave = Object<CEnemyBuilding>("troll_cave", new Vector3(-6, 3.7f),
                 Stage("destroy", Res(), Res(), 3, (E_PEOPLE_TYPE.E_HERO_BIG, "attack")));
             cave.enemyPrefrab = troll;
             cave.GetComponent<Graph>().points = new[] { new Vector3(0, -0.7f), new Vector3(0, -3.7f) }
@@ -268,9 +268,9 @@ namespace Play
 
             var totem = Build.Obj("totem", null, new Vector3(-7.5f, 1.8f));
             var totemImage = HitImage(totem.transform, "totem");
-            OnPointer(totem, EventTriggerType.PointerEnter, totemImage, "Highlight", Color.white);
-            OnPointer(totem, EventTriggerType.PointerEnter, totemImage, "JumpEffect");
-            OnPointer(totem, EventTriggerType.PointerExit, totemImage, "SetNormalColor");
+            Build.OnPointer(totem, EventTriggerType.PointerEnter, totemImage, "Highlight", Color.white);
+            Build.OnPointer(totem, EventTriggerType.PointerEnter, totemImage, "JumpEffect");
+            Build.OnPointer(totem, EventTriggerType.PointerExit, totemImage, "SetNormalColor");
 
             var aurora = Build.SpriteObj("aurora", null, "aurora_1", new Vector3(0, 5)).gameObject.AddComponent<CImageHolder>();
             aurora.Sprites = Enumerable.Range(1, 4).Select(i => Build.Sprite("aurora_" + i)).ToList();
@@ -300,8 +300,8 @@ namespace Play
             foreach (var (side, method) in new[] { ("left", "LeftMove"), ("right", "RightMove"), ("up", "UpMove"), ("down", "DownMove") })
             {
                 var arrow = Build.Image(side, view.transform, "arrow_" + side).gameObject;
-                OnPointer(arrow, EventTriggerType.PointerEnter, move, method);
-                OnPointer(arrow, EventTriggerType.PointerExit, move, "StopMove");
+                Build.OnPointer(arrow, EventTriggerType.PointerEnter, move, method);
+                Build.OnPointer(arrow, EventTriggerType.PointerExit, move, "StopMove");
             }
             view.SetActive(false);
             var toggle = Build.Toggle<ToggleSpriteSwap>("view_toggle", level.Canvas);
@@ -334,15 +334,6 @@ namespace Play
             darkness.polygonCollider.points = Shape(scale);
         }
 
-        // An EventTrigger entry on go calling target.method(arg).
-        private static void OnPointer(GameObject go, EventTriggerType type, Object target, string method, object arg = null)
-        {
-            var trigger = go.GetComponent<EventTrigger>() != null ? go.GetComponent<EventTrigger>() : go.AddComponent<EventTrigger>();
-            var entry = new EventTrigger.Entry { eventID = type };
-            Build.Wire(entry.callback, target, method, arg);
-            trigger.triggers.Add(entry);
-        }
-
         /// <summary>A ChainOfInteraction: one event a call (target.method(arg)), each with its share of fullTime.</summary>
         public static ChainOfInteraction Chain(string name, float fullTime, bool loop, params (Object target, string method, object arg, float time)[] calls)
         {
@@ -367,9 +358,9 @@ namespace Play
         }
 
         // A crystal a worker turns left or right (a choice object; the Crystal is on its image).
-        private static Crystal CrystalObject(Level level, string name, Vector3 pos)
+        private static Crystal CrystalObject(string name, Vector3 pos)
         {
-            var obj = Object<CChoiceObject>(level, name, pos,
+            var obj = Object<CChoiceObject>(name, pos,
                 Stage("turn_left", Res(), Res(), 0.5f, (E_PEOPLE_TYPE.E_WORKER, "work")),
                 Stage("turn_right", Res(), Res(), 0.5f, (E_PEOPLE_TYPE.E_WORKER, "work")));
             ChoiceMenu(obj, ("choice_left", false), ("choice_right", false));

@@ -15,14 +15,12 @@ namespace Play
     /// </summary>
     public static class LevelScenes
     {
-        /// <summary>What a level's parts share: the base resource sprites, the controller and the config.</summary>
+        /// <summary>What a level's parts share: the base resource sprites, the canvas and the config.</summary>
         public sealed class Level
         {
             public Sprite Food, Wood, Stone, Gold, Mana;
             public Transform Canvas;
-            public CLevelController Controller;
             public CLevelConfig Config;
-            public CUnitController House;
         }
 
         public static void Register()
@@ -56,14 +54,14 @@ namespace Play
                 new Vector2(-3, 0), new Vector2(-3, 3), new Vector2(3, 0), new Vector2(3, 3), new Vector2(0, 0),
                 new Vector2(-6, 0), new Vector2(-6, 3),
             }, (0, 1), (1, 2), (2, 3), (3, 4), (1, 5), (5, 6), (3, 7), (7, 8), (2, 9), (0, 10), (10, 11));
-            House(level, new Vector3(-7, -3.5f), new Vector3(-6, -3), 2);
+            House(new Vector3(-7, -3.5f), new Vector3(-6, -3), 2);
 
             var work = (E_PEOPLE_TYPE.E_WORKER, "work");
-            var tree = Object<CResource>(level, "tree", new Vector3(-3, -2.3f),
+            var tree = Object<CResource>("tree", new Vector3(-3, -2.3f),
                 Stage("chop", Res(), Res((level.Wood, 15)), 1, work),
                 Stage("chop", Res(), Res((level.Wood, 15)), 1, work));
 
-            var farm = Object<CBuilding>(level, "farm", new Vector3(0, -2.3f),
+            var farm = Object<CBuilding>("farm", new Vector3(0, -2.3f),
                 Stage("build", Res((level.Wood, 20)), Res(), 2, (E_PEOPLE_TYPE.E_WORKER, "hammer")),
                 Stage("upgrade", Res((level.Wood, 20), (level.Stone, 10)), Res(), 2, (E_PEOPLE_TYPE.E_WORKER, "hammer")));
             farm.ObjectType = E_UPGRADE_TYPE.E_FOOD_UPGRADE;
@@ -71,7 +69,7 @@ namespace Play
             Build.SpriteObj("can_upgrade", farm.upgradeMarkerPrefab.transform, "upgrade_arrow_green");
             Build.SpriteObj("cannot_upgrade", farm.upgradeMarkerPrefab.transform, "upgrade_arrow_grey");
             Build.SpriteObj("zzz", farm.transform, "zzz", new Vector3(0.5f, 1)).gameObject.SetActive(false);
-            var stock = Object<CBuildingResource>(level, "farm_res", new Vector3(1.2f, -2.6f), farm.transform,
+            var stock = Object<CBuildingResource>("farm_res", new Vector3(1.2f, -2.6f), farm.transform,
                 Stage("take", Res(), Res((level.Food, 0)), 0.5f, (E_PEOPLE_TYPE.E_WORKER, "search")));
             stock.Resource = level.Food;
             Build.Set(stock, "GenerateTime", 3f);
@@ -80,48 +78,48 @@ namespace Play
             foreach (var stage in farm.Stages)
                 Build.Wire(stage.interaction.EndInteraction, stock, "UpgradeAndStart");
 
-            var quarry = Object<CRepeatable>(level, "quarry", new Vector3(3, -2.3f),
+            var quarry = Object<CRepeatable>("quarry", new Vector3(3, -2.3f),
                 Stage("dig", Res(), Res((level.Stone, 10), (level.Gold, 5)), 1, work));
             quarry.repeatTimes = 3;
 
             var amulet = Build.Sprite("amulet");
-            var fishing = Object<CChoiceRestorable>(level, "fishing_spot", new Vector3(6, -2.3f),
+            var fishing = Object<CChoiceRestorable>("fishing_spot", new Vector3(6, -2.3f),
                 Stage("fish", Res(), Res((level.Food, 15)), 1.5f, (E_PEOPLE_TYPE.E_WORKER, "search")),
                 Stage("cast_net", Res((level.Wood, 10)), Res((level.Food, 30)), 2, (E_PEOPLE_TYPE.E_WORKER, "search")));
             fishing.cooldownTime = 5;
             TimeBar(fishing.transform);
             ChoiceMenu(fishing, ("choice_fish", false), ("choice_net", false));
 
-            var stones = Object<CObstacle>(level, "stones", new Vector3(-3, 0.7f),
+            var stones = Object<CObstacle>("stones", new Vector3(-3, 0.7f),
                 Stage("clear", Res(), Res((level.Stone, 5)), 2, work));
             Build.Set(stones, "dangerWeight", 1);
 
-            var berries = Object<CRestorable>(level, "berry_bush", new Vector3(-3, 3.7f),
+            var berries = Object<CRestorable>("berry_bush", new Vector3(-3, 3.7f),
                 Stage("pick", Res(), Res((level.Food, 10)), 1, (E_PEOPLE_TYPE.E_WORKER, "search")));
             berries.cooldownTime = 5;
             TimeBar(berries.transform);
 
-            var bridge = Object<CRepairable>(level, "bridge", new Vector3(3, 0.7f),
+            var bridge = Object<CRepairable>("bridge", new Vector3(3, 0.7f),
                 Stage("repair", Res((level.Wood, 30), (level.Stone, 10)), Res(), 3, (E_PEOPLE_TYPE.E_WORKER, "hammer"), (E_PEOPLE_TYPE.E_HERO_BIG, "hammer")));
             Build.Set(bridge, "dangerWeight", 1);
             // The second worker's place: a leaf road off the bridge's point.
             Build.Obj("offset", bridge.transform, new Vector3(0.8f, -0.4f));
 
-            var altar = Object<CChoiceObject>(level, "altar", new Vector3(3, 3.7f),
+            var altar = Object<CChoiceObject>("altar", new Vector3(3, 3.7f),
                 Stage("pray", Res((level.Food, 20)), Res((level.Mana, 10)), 1, work),
                 Stage("offer", Res((level.Gold, 10)), Res((amulet, 1)), 1, work));
             ChoiceMenu(altar, ("choice_pray", false), ("choice_offer", true));
 
-            var fire = Object<CTriggerInteractable>(level, "signal_fire", new Vector3(0, 0.7f),
+            var fire = Object<CTriggerInteractable>("signal_fire", new Vector3(0, 0.7f),
                 Stage("light", Res(), Res(), 0, work));
             fire.InteractionDisabledTooltip = "signal_fire_lit";
 
-            HelpScroll(level, "help_scroll", new Vector3(-8, 1.5f), "help_scroll_1");
+            HelpScroll("help_scroll", new Vector3(-8, 1.5f), "help_scroll_1");
             Build.Obj("BG Camera").AddComponent<Camera>();                             // the cheats' key 0 refreshes it
             Owl("owl", new Vector3(6, 2), "owl_1");
 
             // The wolves' wood: mushrooms on a road where a wolf patrols, the hero fights it.
-            Object<CResource>(level, "mushrooms", new Vector3(-6, 3.7f),
+            Object<CResource>("mushrooms", new Vector3(-6, 3.7f),
                 Stage("pick", Res(), Res((level.Food, 10)), 3, (E_PEOPLE_TYPE.E_WORKER, "search")));
             var wolf = Enemy("wolf", 2);
             Build.Set(wolf, "_speed", 1f);
@@ -190,10 +188,9 @@ namespace Play
             config.objectives = objectives.Select(key => new CObjective { TextKey = key }).ToList();
             config.dialog_key = dialogKey;
             config.DialogSprites = Enumerable.Range(1, dialogLines).Select(i => Build.Sprite(i % 2 == 1 ? "portrait_elder" : "portrait_hero")).ToArray();
-            config.skills = new List<CLevelConfig.Skill>();
 
             var canvas = level.Canvas = Build.Canvas("LevelCanvas").transform;
-            var controller = level.Controller = canvas.gameObject.AddComponent<CLevelController>();
+            var controller = canvas.gameObject.AddComponent<CLevelController>();
             controller.BaseResources = baseResources;
             controller.end_level_clip = new AudioClip { name = "end_level" };
 
@@ -245,7 +242,7 @@ namespace Play
             controller.DefaultObjectiveMark = mark;
 
             Bubble(canvas.gameObject.AddComponent<CBubble>(), canvas);
-            Dialog(canvas, endDialogKey, dialogLines);
+            Dialog(canvas, endDialogKey, Enumerable.Range(1, dialogLines).Select(i => Build.Sprite(i % 2 == 1 ? "portrait_hero" : "portrait_elder")).ToArray());
             canvas.gameObject.AddComponent<UiTextController>();
             var uiText = Build.Prefab("ui_text").AddComponent<Text>();
             Build.Set(canvas.GetComponent<UiTextController>(), "_textPrefab", uiText);
@@ -264,14 +261,8 @@ namespace Play
             award.AwardImage = Build.Image("image", award.transform);
             award.AwardName = Build.Text("name", award.transform);
 
-            // The start panel: the level's name and its goals; its button closes it.
-            var start = Build.Image("start_panel", canvas, "start_panel").gameObject;
-            var startPanel = start.AddComponent<StartPanel>();
-            Build.Set(startPanel, "_title", Build.Text("title", start.transform, "", new Vector2(0, 200)));
             var texts = GameController.Instance.GetTextReplaceController();
-            Build.Text("goals", start.transform, texts.GetTextByKey("Goals") + string.Concat(objectives.Select(o => "\n" + texts.GetTextByKey(o))));
-            Build.Button("close", start.transform, startPanel, "ClosePanel", null, "Play");
-            start.SetActive(false);
+            Build.Text("goals", StartScreen(canvas).transform, texts.GetTextByKey("Goals") + string.Concat(objectives.Select(o => "\n" + texts.GetTextByKey(o))));
 
             // The help scroll's panel (its first child holds the Text and the Image).
             var scroll = Build.Rect("scroll_panel", canvas).gameObject;
@@ -290,17 +281,33 @@ namespace Play
             InGameMenu(canvas);
             canvas.gameObject.AddComponent<CLevelCheats>().cheatsResources = baseResources;
 
-            // The result: the level's name, the time, three medals, continue and replay.
+            ResultPanel(canvas, controller, "MoveToScene", "continue_button", "MoveToScene", "Restart");
+            return level;
+        }
+
+        /// <summary>The start panel: the level's name (title) and Play (close), which closes it; shown by the level's Start.</summary>
+        public static StartPanel StartScreen(Transform canvas)
+        {
+            var start = Build.Image("start_panel", canvas, "start_panel").gameObject.AddComponent<StartPanel>();
+            Build.Set(start, "_title", Build.Text("title", start.transform, "", new Vector2(0, 200)));
+            Build.Button("close", start.transform, start, "ClosePanel", null, "Play");
+            start.gameObject.SetActive(false);
+            return start;
+        }
+
+        /// <summary>The result panel (CLevelResult): the level's name, the time or score, three medals, continue and replay calling target.</summary>
+        public static CLevelResult ResultPanel(Transform canvas, Object target, string continueMethod, object continueArg, string replayMethod, object replayArg)
+        {
             var result = Build.Image("level_result", canvas, "result_bg").gameObject.AddComponent<CLevelResult>();
             result.title = Build.Text("title", result.transform, "", new Vector2(0, 200));
             result.time_text = Build.Text("time", result.transform, "", new Vector2(0, 100));
             var medals = Build.Rect("medals", result.transform);
             for (var i = 1; i <= 3; i++)
                 Build.Image("medal_" + i, medals, "medal", new Vector2(-100 + 100 * (i - 1), 0));
-            Build.Button("continue_button", result.transform, controller, "MoveToScene", "continue_button", "Continue");
-            Build.Button("replay_button", result.transform, controller, "MoveToScene", "Restart", "Replay");
+            Build.Button("continue_button", result.transform, target, continueMethod, continueArg, "Continue");
+            Build.Button("replay_button", result.transform, target, replayMethod, replayArg, "Replay");
             result.gameObject.SetActive(false);
-            return level;
+            return result;
         }
 
         // The in-game menu (a root Panel that Escape or the HUD's menu button opens): its buttons, the
@@ -455,9 +462,11 @@ namespace Play
             return bar.gameObject.AddComponent<CTimeBar>();
         }
 
-        // The dialog panel (two sides, each a portrait and a Text, and a button to the next line),
-        // and InGameDialog with the dialog shown when the level is complete.
-        private static void Dialog(Transform canvas, string endDialogKey, int lines)
+        /// <summary>
+        /// The dialog panel (CDialog: two sides, each a portrait and a Text, and a button to the next
+        /// line) and InGameDialog, which shows the lines of key with these portraits when started.
+        /// </summary>
+        public static void Dialog(Transform canvas, string key, params Sprite[] portraits)
         {
             var dialog = canvas.gameObject.AddComponent<CDialog>();
             dialog.WriteClip = new AudioClip { name = "dialog_write" };
@@ -470,9 +479,9 @@ namespace Play
             }
             Build.Button("next", panel.transform, dialog, "Next", null, "Next");
             panel.SetActive(false);
-            var end = canvas.gameObject.AddComponent<InGameDialog>();
-            end.DialogKey = endDialogKey;
-            end.DialogSprites = Enumerable.Range(1, lines).Select(i => Build.Sprite(i % 2 == 1 ? "portrait_hero" : "portrait_elder")).ToArray();
+            var inGame = canvas.gameObject.AddComponent<InGameDialog>();
+            inGame.DialogKey = key;
+            inGame.DialogSprites = portraits;
         }
 
         // The skill bar: CSkillController with its Bar and Slider, and the button prefab it clones
@@ -511,7 +520,7 @@ namespace Play
         /// The house (CUnitController) with its door (waypoint), its worker icons (workers/1..5) and
         /// the worker prefab it clones, and the hero who lives there.
         /// </summary>
-        public static CUnitController House(Level level, Vector3 pos, Vector3 door, int workers)
+        public static CUnitController House(Vector3 pos, Vector3 door, int workers)
         {
             var house = Build.SpriteObj("house", null, "house", pos).gameObject;
             Build.Obj("waypoint", house.transform).transform.position = door;
@@ -524,7 +533,7 @@ namespace Play
                 icon.Sprites = new List<Sprite> { busy, free };
             }
             house.AddComponent<AudioSource>();
-            var unit = level.House = house.AddComponent<CUnitController>();
+            var unit = house.AddComponent<CUnitController>();
             unit.putRes = new AudioClip { name = "put_resources" };
             unit.initialWorkersNumber = workers;
             var worker = Build.Prefab("worker");
@@ -576,12 +585,12 @@ namespace Play
         }
 
         /// <summary>A level object at pos: its image (HitImage on a hit_material), a collider, CClickInteraction and T with its stages.</summary>
-        public static T Object<T>(Level level, string name, Vector3 pos, params Stage[] stages) where T : CInteractableObject
+        public static T Object<T>(string name, Vector3 pos, params Stage[] stages) where T : CInteractableObject
         {
-            return Object<T>(level, name, pos, null, stages);
+            return Object<T>(name, pos, null, stages);
         }
 
-        public static T Object<T>(Level level, string name, Vector3 pos, Transform parent, params Stage[] stages) where T : CInteractableObject
+        public static T Object<T>(string name, Vector3 pos, Transform parent, params Stage[] stages) where T : CInteractableObject
         {
             var go = Build.Obj(name, parent);
             go.transform.position = pos;
@@ -642,7 +651,7 @@ namespace Play
         }
 
         /// <summary>A help scroll (CHelpScroll with its click) showing helpSprite's text on the scroll panel.</summary>
-        public static CHelpScroll HelpScroll(Level level, string name, Vector3 pos, string helpSprite)
+        public static CHelpScroll HelpScroll(string name, Vector3 pos, string helpSprite)
         {
             var go = Build.Obj(name);
             go.transform.position = pos;

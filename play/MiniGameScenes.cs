@@ -6,6 +6,8 @@ using NutsGame;
 using UnityEngine;
 using UnityEngine.UI;
 
+using static Play.LevelScenes;
+
 namespace Play
 {
     /// <summary>
@@ -53,7 +55,7 @@ namespace Play
             for (var i = 1; i <= 3; i++)
                 stars.Add(Build.Image("star_" + i, bar.transform, "star", new Vector2(100 * (i - 2), 40)).gameObject);
 
-            Dialog(canvas, "mahjong_dialog_", "pers_owl");
+            Dialog(canvas.transform, "mahjong_dialog_", Build.Sprite("pers_owl"));
             var controller = canvas.gameObject.AddComponent<MajongController>();
             controller.MusicClip = LEVEL_MUSIC_TYPE.MYSTICAL_THEME;
             controller.Layers = layers;
@@ -65,8 +67,8 @@ namespace Play
             timer.TimerImage = timerImage;
             timer.Stars = stars;
             Build.Button("ShuffleButton", canvas.transform, controller, "RearrangeTest", null, "Shuffle").GetComponent<RectTransform>().anchoredPosition = new Vector2(800, -450);
-            controller.LevelResultPanel = LevelResult(canvas.transform, controller, "ContinueToMapScene", "RestartCurrentScene");
-            StartPanel(canvas.transform);
+            controller.LevelResultPanel = ResultPanel(canvas.transform, controller, "ContinueToMapScene", null, "RestartCurrentScene", null);
+            StartScreen(canvas.transform);
         }
 
         /// <summary>A full grid of chips; the cells of upper layers lie half a chip right and in front.</summary>
@@ -135,7 +137,7 @@ namespace Play
                 Build.Button(NutPlaces[i] + "Button", canvas.transform, squirrelController, "SetState", i, NutPlaces[i])
                     .GetComponent<RectTransform>().anchoredPosition = new Vector2(200 * (i - 1.5f), -480);
 
-            Dialog(canvas, "nuts_dialog_", "pers_squirrel");
+            Dialog(canvas.transform, "nuts_dialog_", Build.Sprite("pers_squirrel"));
             var controller = canvas.gameObject.AddComponent<NutsGameController>();
             controller.MusicClip = LEVEL_MUSIC_TYPE.VILLAGE_THEME;
             controller.CatchNutAudio = new AudioClip { name = "nut_catch" };
@@ -153,8 +155,8 @@ namespace Play
             Build.Button("Map", menu.transform, hud, "Continue", null, "Map").GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -60);
             Build.Button("MenuButton", canvas.transform, menu, "SetActive", true, "Menu").GetComponent<RectTransform>().anchoredPosition = new Vector2(850, 480);
             hud.MenuPanel = menu;
-            hud.LevelResultPanel = LevelResult(canvas.transform, hud, "Continue", "Replay");
-            StartPanel(canvas.transform);
+            hud.LevelResultPanel = ResultPanel(canvas.transform, hud, "Continue", null, "Replay", null);
+            StartScreen(canvas.transform);
         }
 
         /// <summary>A nut prefab: a trigger collider and a child per stage in Stages order, the first one shown.</summary>
@@ -174,52 +176,6 @@ namespace Play
                     .gameObject.SetActive(stage == Nut.Stages.SMALL_GREEN);
             }
             return nut;
-        }
-
-        /// <summary>The CDialog and InGameDialog on the controller's object, showing the lines keyN with one portrait.</summary>
-        private static void Dialog(Canvas canvas, string key, string portrait)
-        {
-            var panel = Build.Image("DialogPanel", canvas.transform, "dialog_bg", new Vector2(0, -300));
-            foreach (var side in new[] { "left_panel", "right_panel" })
-            {
-                var part = Build.Rect(side, panel.transform, new Vector2(side == "left_panel" ? -300 : 300, 0));
-                Build.Image("pers", part, null);
-                Build.Text("Text", part);
-            }
-            var dialog = canvas.gameObject.AddComponent<CDialog>();
-            dialog.DialogPanel = panel.gameObject;
-            dialog.WriteClip = new AudioClip { name = "dialog_write" };
-            Build.Button("Next", panel.transform, dialog, "Next", null, "Next");
-            panel.gameObject.SetActive(false);
-            var inGame = canvas.gameObject.AddComponent<InGameDialog>();
-            inGame.DialogKey = key;
-            inGame.DialogSprites = new[] { Build.Sprite(portrait) };
-        }
-
-        /// <summary>The level's name and a Play button that closes it (shown by the controller's Start).</summary>
-        private static void StartPanel(Transform parent)
-        {
-            var panel = Build.Image("StartPanel", parent, "start_panel_bg");
-            var start = panel.gameObject.AddComponent<StartPanel>();
-            Build.Set(start, "_title", Build.Text("Title", panel.transform, "", new Vector2(0, 100)));
-            Build.Button("Play", panel.transform, start, "ClosePanel", null, "Play");
-            panel.gameObject.SetActive(false);
-        }
-
-        /// <summary>A CLevelResult panel (title, result text, three medals) with Continue and Replay buttons.</summary>
-        private static CLevelResult LevelResult(Transform parent, UnityEngine.Object target, string continueMethod, string replayMethod)
-        {
-            var panel = Build.Image("LevelResult", parent, "result_bg");
-            var result = panel.gameObject.AddComponent<CLevelResult>();
-            result.title = Build.Text("Title", panel.transform, "", new Vector2(0, 200));
-            result.time_text = Build.Text("Result", panel.transform, "", new Vector2(0, 100));
-            var medals = Build.Rect("medals", panel.transform);
-            for (var i = 1; i <= 3; i++)
-                Build.Image("medal_" + i, medals, "medal", new Vector2(100 * (i - 2), 0));
-            Build.Button("Continue", panel.transform, target, continueMethod, null, "Continue").GetComponent<RectTransform>().anchoredPosition = new Vector2(-100, -200);
-            Build.Button("Replay", panel.transform, target, replayMethod, null, "Replay").GetComponent<RectTransform>().anchoredPosition = new Vector2(100, -200);
-            panel.gameObject.SetActive(false);
-            return result;
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using game;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,8 +17,7 @@ namespace Tests
         private static PlayHarness Extras(bool collector = true)
         {
             var h = new PlayHarness("MainMenuScene");
-            var config = (GameControllerConfig)typeof(GameController).GetField("_config", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameController.Instance);
-            config._buildsType = collector ? BUILDS_TYPE.COLLECTORS_EDITION : BUILDS_TYPE.STANDARD;
+            MapTests.Config._buildsType = collector ? BUILDS_TYPE.COLLECTORS_EDITION : BUILDS_TYPE.STANDARD;
             h.Do(collector ? "scene MainMenuScene" : "scene CollectorsContent", collector ? "click Extras" : "");
             Assert.True(h.WaitScene("CollectorsContent"));
             return h;

@@ -14,18 +14,9 @@ namespace Tests
     public class Level2Tests
     {
         /// <summary>Level 2 with its start panel closed and its dialog read.</summary>
-        internal static PlayHarness Playing2()
-        {
-            var h = new PlayHarness("Level_2");
-            h.Do("click start_panel/close");
-            ReadDialog(h);
-            return h;
-        }
+        internal static PlayHarness Playing2() => Playing(scene: "Level_2");
 
         internal static CHero Hero => CUnitController.Instance.GetWorkers().OfType<CHero>().First(w => !(w is Nanuk));
-
-        internal static float Tint(PlayHarness h, string path) =>
-            h.Get<SpriteRenderer>(path + "/image").material.GetColor(Shader.PropertyToID("_TintColor")).r;
 
         /// <summary>True once the character stands on the road point nearest the object at path.</summary>
         internal static bool At(PlayHarness h, Component who, string path) =>

@@ -12,22 +12,22 @@ namespace Tests
         private static CProfileManager Profile => GameController.Instance.GetProfileManager();
         private static CUnitController Unit => CUnitController.Instance;
 
-        /// <summary>Level 1 opened as the map opens it, through the loading screen, on a difficulty.</summary>
-        internal static PlayHarness Level1(DIFFICULTY_NAMES difficulty = DIFFICULTY_NAMES.NORMAL)
+        /// <summary>A level (Level 1 unless said) opened as the map opens it, through the loading screen, on a difficulty.</summary>
+        internal static PlayHarness Level1(DIFFICULTY_NAMES difficulty = DIFFICULTY_NAMES.NORMAL, string scene = "Level_1")
         {
             var h = new PlayHarness("MainMenuScene");
             Profile.CurrentProfileDifficulty = difficulty;
-            GameController.Instance.GetSceneManager().MoveToScene("Level_1", false);
+            GameController.Instance.GetSceneManager().MoveToScene(scene, false);
             h.Do("wait 1", "key Space");
-            Assert.True(h.WaitScene("Level_1"));
+            Assert.True(h.WaitScene(scene));
             h.Do("wait 0.1");
             return h;
         }
 
-        /// <summary>Level 1 with its start panel closed and its dialog read: the game running.</summary>
-        internal static PlayHarness Playing(DIFFICULTY_NAMES difficulty = DIFFICULTY_NAMES.NORMAL)
+        /// <summary>A level with its start panel closed and its dialog read: the game running.</summary>
+        internal static PlayHarness Playing(DIFFICULTY_NAMES difficulty = DIFFICULTY_NAMES.NORMAL, string scene = "Level_1")
         {
-            var h = Level1(difficulty);
+            var h = Level1(difficulty, scene);
             h.Do("click start_panel/close");
             ReadDialog(h);
             return h;
@@ -45,8 +45,6 @@ namespace Tests
 
         internal static bool AllHome() => Unit.GetWorkers().TrueForAll(w => w.isInactive || w.IsFreeState() && (w.LastRoadPoint ?? w.HomePoint) == w.HomePoint);
 
-        internal static T Obj<T>(PlayHarness h, string path) where T : Component => h.Get<T>(path);
-
         /// <summary>Clicks an object, then runs until every worker is back home and free.</summary>
         internal static void Work(PlayHarness h, string path)
         {
@@ -61,7 +59,8 @@ namespace Tests
             Assert.True(h.Until(AllHome, 15));
         }
 
-        private static float Tint(PlayHarness h, string path) =>
+        /// <summary>The red of an object's hit material tint (its highlight).</summary>
+        internal static float Tint(PlayHarness h, string path) =>
             h.Get<SpriteRenderer>(path + "/image").material.GetColor(Shader.PropertyToID("_TintColor")).r;
 
         [Fact]

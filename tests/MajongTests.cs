@@ -28,7 +28,7 @@ namespace Tests
         private static PlayHarness Started(DIFFICULTY_NAMES difficulty = DIFFICULTY_NAMES.NORMAL)
         {
             var h = Loaded("Level_101", difficulty);
-            h.Do("click Play", "click Next");
+            h.Do("click start_panel/close", "click dialog/next");
             return h;
         }
 
@@ -63,8 +63,8 @@ namespace Tests
             using var h = MapTests.Map(false, "MapScene", (1, 1));
             h.Do("click Level_101", "wait 2", "key Return");
             Assert.True(h.WaitScene("Level_101"));
-            Assert.Equal("Level 101", h.Get<Text>("StartPanel/Title").text);
-            h.Do("click Play", "click Next");
+            Assert.Equal("Level 101", h.Get<Text>("start_panel/title").text);
+            h.Do("click start_panel/close", "click dialog/next");
             var timer = h.Get<MajongTimer>("MajongCanvas");
 
             h.Do("click Layer_0/Chip_1_1", "wait 0.1");             // under an upper chip: it flashes
@@ -88,10 +88,10 @@ namespace Tests
             }
             h.Do("wait 1.1");
             var seconds = (int)timer.FullTime;
-            Assert.Equal($"Time: 0:{seconds:00}", h.Get<Text>("LevelResult/Result").text);
+            Assert.Equal($"Time: 0:{seconds:00}", h.Get<Text>("level_result/time").text);
             Assert.Equal(3, timer.Medal);
             Assert.Equal(3, Profile.GetLevelMedal(101));
-            h.Do("click Continue", "key Return");
+            h.Do("click continue_button", "key Return");
             Assert.True(h.WaitScene("MapScene"));
             Assert.True(h.Find("Level_101/medal_3").activeSelf);
         }

@@ -15,7 +15,7 @@ namespace Tests
     {
         private static CProfileManager Profile => GameController.Instance.GetProfileManager();
 
-        /// <summary>Level_201 with its start panel open: the controller's fields may change before Play.</summary>
+        /// <summary>Level_201 with its start panel open: the controller's fields may change before it starts.</summary>
         private static PlayHarness Loaded(DIFFICULTY_NAMES difficulty = DIFFICULTY_NAMES.NORMAL) => MajongTests.Loaded("Level_201", difficulty);
 
         private static NutsGameController Controller(PlayHarness h) => h.Get<NutsGameController>("NutsCanvas");
@@ -33,14 +33,14 @@ namespace Tests
             using var h = MapTests.Map(false, "MapScene", (2, 1));
             h.Do("click Level_201", "wait 2", "key Return");
             Assert.True(h.WaitScene("Level_201"));
-            h.Do("click Play", "click Next");
+            h.Do("click start_panel/close", "click dialog/next");
             var gameStart = Time.time;
             Assert.Equal((3, "0"), (Hearts(h), Score(h)));
 
             // A player who catches every common and good nut and lets the bad ones fall.
             var seen = new Dictionary<Nut, float>();
             var ripening = new List<(float start, float time)>();
-            var result = h.Find("LevelResult");
+            var result = h.Find("level_result");
             while (!result.activeSelf && Time.time < 200)
             {
                 foreach (var nut in Object.FindObjectsOfType<Nut>())
@@ -66,14 +66,14 @@ namespace Tests
             Assert.InRange(h.Get<Image>("timeline").fillAmount, 0, 0.01f);
             var score = int.Parse(Score(h));
             var medal = score >= 18 ? 3 : score >= 14 ? 2 : 1;
-            Assert.Equal("Nuts caught: " + score, h.Get<Text>("LevelResult/Result").text);
+            Assert.Equal("Nuts caught: " + score, h.Get<Text>("level_result/time").text);
             Assert.Equal(medal, Profile.GetLevelMedal(201));
             Assert.InRange(ripening.First().time, 4.9f, 5.2f);        // ripening speeds up every 30 s
             Assert.InRange(ripening.Last(r => r.start > 62).time, 3.9f, 4.2f);
 
-            h.Do("click Replay", "wait 2", "key Return");
+            h.Do("click replay_button", "wait 2", "key Return");
             Assert.True(h.WaitScene("Level_201"));
-            h.Do("click Play", "click Next", "wait 1");
+            h.Do("click start_panel/close", "click dialog/next", "wait 1");
             Assert.Equal((1f, 3, "0"), (Time.timeScale, Hearts(h), Score(h)));
         }
 
@@ -81,7 +81,7 @@ namespace Tests
         public void ANutRipensThroughItsStagesInOrderAndFallsToTheGroundInFallDownTime()
         {
             using var h = Loaded();
-            h.Do("click Play", "click Next");
+            h.Do("click start_panel/close", "click dialog/next");
             var nut = Object.Instantiate(Controller(h).CommonNutPrefab, new Vector3(0, 2, 0), Quaternion.identity);
             float crushedAt = 0;
             nut.OnNutCrushedEvent.AddListener(n => crushedAt = Time.time);
@@ -140,13 +140,13 @@ namespace Tests
         {
             using var h = Loaded();
             GameController.Instance.CurrentLevelNumber = 201;
-            h.Do("click Play", "click Next");
+            h.Do("click start_panel/close", "click dialog/next");
             var controller = Controller(h);
             typeof(NutsGameController).GetField("_score", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, score);
             controller.TimeOnLevel = 0;
             h.Do("wait 0.2");
-            Assert.Equal("Nuts caught: " + score, h.Get<Text>("LevelResult/Result").text);
-            var medals = h.Find("LevelResult/medals").GetComponentsInChildren<Image>();
+            Assert.Equal("Nuts caught: " + score, h.Get<Text>("level_result/time").text);
+            var medals = h.Find("level_result/medals").GetComponentsInChildren<Image>();
             Assert.Equal(medal, medals.Count(m => m.color.a == 1));
             Assert.Equal(medal, Profile.GetLevelMedal(201));
         }
@@ -171,7 +171,7 @@ namespace Tests
             var prefab = type == Nut.Types.BAD ? controller.BadNutPrefab : type == Nut.Types.GOOD ? controller.GoodNutPrefab : controller.CommonNutPrefab;
             foreach (var generator in Object.FindObjectsOfType<NutGenerator>())
                 generator.Init(new NutGenerator.NutGeneratorConfig { CommonNut = prefab, GoodNut = prefab, BadNut = prefab, RipeTime = 1 });
-            h.Do("click Play", "click Next");
+            h.Do("click start_panel/close", "click dialog/next");
             Nut nut = null;
             for (var i = 0; i < 500 && nut == null; i++)
             {
@@ -196,7 +196,7 @@ namespace Tests
         public void EasyGivesTwoMoreLives()
         {
             using var h = Loaded(DIFFICULTY_NAMES.EASY);
-            h.Do("click Play", "click Next");
+            h.Do("click start_panel/close", "click dialog/next");
             Assert.Equal(5, Hearts(h));
         }
     }

@@ -50,12 +50,7 @@ namespace Tests
         }
 
         /// <summary>Waits up to seconds (game frames) until the active scene is name.</summary>
-        public bool WaitScene(string name, float seconds = 10)
-        {
-            for (var t = 0f; t < seconds && Scene != name; t += EngineHost.FrameStep)
-                EngineHost.Frame();
-            return Scene == name;
-        }
+        public bool WaitScene(string name, float seconds = 10) => Until(() => Scene == name, seconds);
 
         /// <summary>Runs frames for up to seconds until done holds.</summary>
         public bool Until(Func<bool> done, float seconds = 10)
