@@ -111,7 +111,8 @@ namespace Play
             Build.Wire(brazier.OnArrival, brazier, "FinishWorking");
             Build.Wire(brazier.OnArrival, brazier, "set_InteractionDisabled", true);
 
-            // The ice dome: clicks crack it through its states; broken, it counts for the first goal.
+            // The ice dome: clicks crack it through its states; broken, it counts for the first goal and
+            // thaws the woodpile.
             var dome = Build.Obj("ice_dome", null, new Vector3(1.2f, 1.6f));
             dome.AddComponent<BoxCollider2D>().size = new Vector2(1.5f, 1.5f);
             for (var i = 0; i < 5; i++)
@@ -124,6 +125,7 @@ namespace Play
             Build.Wire(domeBehavior.OnDomeBreak, Sub<CSubObjectiveManual>(dome, 0), "CompleteSubObjective");
             Build.Wire(domeBehavior.OnDomeBreak, awards, "ReceiveIglooAward");
             Build.Wire(domeBehavior.OnDomeBreak, hero, "MoveToAndRotateFace", dome);
+            Build.Wire(domeBehavior.OnDomeBreak, woodpile.GetComponent<CFreezeableObject>(), "Unfreeze");
             var shards = Build.SpriteObj("dome_shards", null, "dome_shards", dome.transform.position).gameObject;
             shards.AddComponent<Animator>().AddState("shatter", 1.5f);
             shards.AddComponent<AnimationAutoDestroy>().delay = 0.5f;

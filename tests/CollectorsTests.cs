@@ -113,8 +113,8 @@ namespace Tests
             Assert.True(h.Get<Toggle>("Level1").isOn);
             Assert.StartsWith("Level 1", h.Get<Text>("Scroll/Text").text);
             h.Get<Scrollbar>("Scrollbar").value = 0;
-            h.Do("click Level2");
-            Assert.Equal((false, "toggle_on"), (h.Get<Toggle>("Level1").isOn, h.Get<Image>("Level2").sprite.name));
+            h.Do("click Level2", "click Level2");                                         // the one on stays on
+            Assert.Equal((false, true, "toggle_on"), (h.Get<Toggle>("Level1").isOn, h.Get<Toggle>("Level2").isOn, h.Get<Image>("Level2").sprite.name));
             Assert.Equal(Resources.Load<WalkthroughItem>("Walkthroughs/Level2").GetWalkthroughText(), h.Get<Text>("Scroll/Text").text);
             Assert.Equal(("walkthrough_2", 1f), (h.Get<Image>("Screenshot").sprite.name, h.Get<Scrollbar>("Scrollbar").value));
         }

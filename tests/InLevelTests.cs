@@ -21,11 +21,12 @@ namespace Tests
         public void AWolfScaresAWorkerHomeAndTheHeroWalksThereAndDefeatsIt()
         {
             using var h = Playing();
-            Assert.True(h.Until(() => h.Find("wolf(Clone)") != null, 16));
-            h.Do("click mushrooms");
+            var worker = h.Get<CWorker>("worker(Clone)");
+            h.Do("wait 13", "click mushrooms");                                       // the wolf meets it high on the road
             Assert.True(h.Until(() => Profile.GetProperty("scared_by_enemy") == 1, 15));
             Assert.False(h.Get<CResource>("mushrooms").IsWorkTarget);
             Assert.True(h.Until(AllHome, 10));
+            Assert.Equal(new Vector2(-6, -3), (Vector2)worker.transform.position);   // it ran to the door
             Assert.Equal("Scared", h.Get<Text>("achievement/name").text);
 
             var hero = CUnitController.Instance.GetHero(E_PEOPLE_TYPE.E_HERO_BIG);

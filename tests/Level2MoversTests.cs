@@ -104,6 +104,11 @@ namespace Tests
             Assert.Equal(-20, Position(h, "eagle").z);
             Assert.NotEqual(water, h.Get<Renderer>("water").material.mainTexture.name);
             Assert.True(h.Find("bg/bg_3d/BG Camera").activeInHierarchy);
+            for (var i = 0; i < 40; i++, h.Do("wait 1"))                                   // on and within its rectangle's outline
+            {
+                Assert.InRange(Position(h, "birds/bird").x, -10, 10);
+                Assert.InRange(Position(h, "birds/bird").y, -5.6f, 5.6f);
+            }
         }
 
         [Fact]
@@ -114,7 +119,7 @@ namespace Tests
             Work(h, "trumpet");
             h.Do("click force_place");
             Assert.True(h.Until(() => h.Do("show nanuk/image").Contains("state=attack"), 10));
-            Assert.Matches("state=attack speed=(0.9|1|1.1|1.2)[0-9]* avatar=nanuk_rage", h.Do("show nanuk/image"));
+            Assert.Matches("state=attack speed=(0.9|1|1.1|1.2)[0-9]* transitionIndex=1 avatar=nanuk_rage", h.Do("wait 0.1", "show nanuk/image"));
             Assert.True(h.Until(() => h.Do("show nanuk/image").Contains("state=Idle"), 10));
             Assert.Matches("transitionIndex=[123]", h.Do("show nanuk/image"));
 

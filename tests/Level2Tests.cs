@@ -124,8 +124,10 @@ namespace Tests
             Assert.True(h.Find("ice_dome/state_4").activeSelf);
             Assert.False(h.Find("ice_dome/time_bar").activeSelf);
             Assert.False(CObjectivesController.Instance.GetObjectiveByIndex(0).IsCompleted);
+            Assert.NotNull(h.Find("woodpile/ice(Clone)"));
             h.Do("wait 1");
             Assert.False(h.Find("ice_dome").activeSelf);
+            Assert.Null(h.Find("woodpile/ice(Clone)"));                                  // the woodpile thaws
             Assert.True(CObjectivesController.Instance.GetObjectiveByIndex(0).IsCompleted);
             Assert.Equal(new[] { AwardType.IGLOO }, received);
             Assert.Equal("Igloo", h.Get<Text>("achievement/name").text);
@@ -360,6 +362,7 @@ namespace Tests
             Assert.False(trumpet.InteractionDisabled);
             Assert.Equal(20, trumpet.CurrentStage.Price.Resources[ResourceList.BaseResources[0]]);
             Assert.False(h.Get<CSubObjectiveStage>("trumpet").IsCompleted);
+            Assert.Equal("Tame Nanuk: 2", h.Get<Text>("objectives/list/objective(Clone)[2]/Text").text);   // both steps to do again
             Work(h, "trumpet");
             Assert.Equal("10", Count(h, "food"));
             Assert.False(h.Find("force_place/force_dome").activeSelf);

@@ -123,8 +123,8 @@ namespace Tests
             h.Do("click Difficulty");
             Assert.Contains("Continue image=button (not interactable)", h.Do("show MainPanel"));
             Assert.True(h.Get<Toggle>("Normal").isOn);
-            h.Do("click Easy", "click Hard");               // one choice at a time: Easy goes off
-            Assert.False(h.Get<Toggle>("Easy").isOn);
+            h.Do("click Easy", "click Hard", "click Hard"); // one choice at a time: Easy goes off, Hard stays on
+            Assert.Equal((false, true), (h.Get<Toggle>("Easy").isOn, h.Get<Toggle>("Hard").isOn));
             h.Do("click Ok");
             Assert.False(h.Find("GameModePanel").activeSelf);
             using var again = h.Restart("MainMenuScene");

@@ -21,15 +21,15 @@ namespace game
 		{
 			float param = Random.Range(0f, (rectangle.width + rectangle.height) * 2);
 			if (param < rectangle.width)
-				return new Vector3(param, rectangle.yMax);
+				return new Vector3(rectangle.xMin + param, rectangle.yMax);
 			param -= rectangle.width;
 			if (param < rectangle.height)
-				return new Vector3(rectangle.xMax, param);
+				return new Vector3(rectangle.xMax, rectangle.yMin + param);
 			param -= rectangle.height;
 			if (param < rectangle.width)
-				return new Vector3(param, rectangle.yMin);
+				return new Vector3(rectangle.xMin + param, rectangle.yMin);
 			param -= rectangle.width;
-			return new Vector3(rectangle.xMin, param);
+			return new Vector3(rectangle.xMin, rectangle.yMin + param);
 		}
 	}
 }

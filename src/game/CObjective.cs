@@ -18,7 +18,8 @@ namespace game
         public bool IsCompleted { get; private set; }
 
         /// <summary>
-        /// What is left to do: the counters of the sub-objectives not completed yet.
+        /// What is left to do: the counters of the sub-objectives not completed yet, at least one
+        /// each, since one that completed and was undone keeps its counter at 0.
         /// </summary>
         public int RemainingCount
         {
@@ -28,7 +29,7 @@ namespace game
                 foreach (var subObjective in _subObjectives)
                 {
                     if (!subObjective.IsCompleted)
-                        count += Math.Max(subObjective.DecrementCounter, 0);
+                        count += Math.Max(subObjective.DecrementCounter, 1);
                 }
                 return count;
             }

@@ -169,13 +169,15 @@ namespace game
 
 			if (_target != null)
 			{
-				// Cancel the interaction before going home so the object stops counting this
-				// worker as busy.
+				// Cancelling the interaction makes the object stop counting this worker as busy and
+				// reaches RemoveTarget, which sends the worker home.
 				_target.CancelInteraction();
 				StateMachine.Play(CMovingCharacter.Idle);
 			}
-			
-			GoHome();
+			else
+			{
+				GoHome();
+			}
 		}
 		
 		public void SetWorkAnimation(string animationName, float animationTime)

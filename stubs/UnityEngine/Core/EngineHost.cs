@@ -150,6 +150,7 @@ namespace UnityEngine
             Coroutine.Resume(false);
             ResumeAwaits(false);
             _sync.Drain();
+            Animator.UpdateStates();
             Phase("LateUpdate");
             Physics2D.Step();
             Coroutine.Resume(true);

@@ -39,10 +39,13 @@ namespace UnityEngine
             public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
         }
 
+        private static readonly List<Animator> _all = new List<Animator>();
         private List<State> _states = new List<State>();
         private readonly Dictionary<int, object> _parameters = new Dictionary<int, object>();
         private readonly Dictionary<int, string> _names = new Dictionary<int, string>();
         private int? _played;
+
+        public Animator() => _all.Add(this);
 
         public float speed { get; set; } = 1f;
         public Avatar avatar { get; set; }
@@ -85,6 +88,21 @@ namespace UnityEngine
             _played = stateNameHash;
             foreach (var b in Find(stateNameHash)?.behaviours.ToArray() ?? new StateMachineBehaviour[0])
                 b.OnStateEnter(this, GetCurrentAnimatorStateInfo(0), 0);
+        }
+
+        // Engine: each frame after Update, the behaviours of the current state of each enabled, live and
+        // active animator are updated.
+        internal static void UpdateStates()
+        {
+            _all.RemoveAll(a => !a);
+            foreach (var a in _all.ToArray())
+            {
+                if (a.enabled && EngineHost.IsLive(a.gameObject) && a.gameObject.activeInHierarchy)
+                {
+                    foreach (var b in a.Find(a.CurrentHash)?.behaviours.ToArray() ?? new StateMachineBehaviour[0])
+                        EngineHost.Guard(() => b.OnStateUpdate(a, a.GetCurrentAnimatorStateInfo(0), 0));
+                }
+            }
         }
 
         // Host only (show): the state last played, and the parameters the scripts set by name.

@@ -73,7 +73,7 @@ namespace UnityEngine.UI
             get => _isOn;
             set
             {
-                if (_isOn == value)
+                if (_isOn == value || !value && group && !Array.Exists(FindObjectsOfType<Toggle>(), o => o != this && o.group == group && o.isOn))
                     return;
                 _isOn = value;
                 if (value && group)
@@ -85,7 +85,8 @@ namespace UnityEngine.UI
         }
     }
 
-    // The toggles whose group is this one are exclusive: turning one on turns the others off.
+    // The toggles whose group is this one are exclusive: turning one on turns the others off, and the
+    // last one on stays on, as the engine's group does by default (switching off is not allowed).
     public class ToggleGroup : UIBehaviour
     {
     }
