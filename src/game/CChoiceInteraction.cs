@@ -89,7 +89,7 @@ namespace game
             {
                 newChoiceInterfacePosition.y += newChoiceInterfacePosition.y > 0
                     ? freeSpace - 0.5f
-                    : -freeSpace - 0.5f;
+                    : -freeSpace + 0.5f;
             }
 
             _choiceInterface.transform.position = newChoiceInterfacePosition;

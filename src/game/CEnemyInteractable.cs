@@ -56,15 +56,15 @@ namespace game
         {
             base.CancelInteraction();
             
-            // Unregisters before the enemy walks away again.
-            PlacePos.RemoveObject(this);
+            // Unregisters from the waypoint it registered on, before the enemy walks away again.
+            base.PlacePos.RemoveObject(this);
             _enemyComponent.Patrol();
             _enemyComponent.TurnOnThreatZone();
         }
 
         protected override void OnObjectStagesComplete()
         {
-            PlacePos.RemoveObject(this);
+            base.PlacePos.RemoveObject(this);
             _enemyComponent.Defeat();
         }
 

@@ -23,7 +23,10 @@ namespace game
 					_lastTime += 0.5f;
 					yield return new WaitForSeconds(waitTime);
 				}
-				_lastTime = Time.time + 0.5f;
+				else
+				{
+					_lastTime = Time.time + 0.5f;
+				}
 			}
 
 			gameObject.SetActive(true);

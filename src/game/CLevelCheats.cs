@@ -21,6 +21,8 @@ namespace game
 			var gameplayCheats = GameController.Instance.IsGamePlayCheats || GameController.Instance.CurrentLevelNumber == 0;
 			if (!gameplayCheats)
 			{
+				// Destroy waits for the end of the frame; disabling keeps Update from running before it.
+				enabled = false;
 				Destroy(this);
 				return;
 			}

@@ -123,8 +123,8 @@ namespace game
 	            RectTransform rect1 = _skillButtons[1].GetComponent<RectTransform>();
 	            RectTransform rect2 = _skillButtons[2].GetComponent<RectTransform>();
                 float width = rect0.sizeDelta.x;
-                float diff = rect0.anchoredPosition.x - rect1.anchoredPosition.x;
-                float diff2 = rect1.anchoredPosition.x - rect2.anchoredPosition.x;
+                float diff = rect1.anchoredPosition.x - rect0.anchoredPosition.x;
+                float diff2 = rect2.anchoredPosition.x - rect1.anchoredPosition.x;
                 // When buttons are more than 1.5 widths apart, only the close pair is pushed
                 // apart. Otherwise coef picks the direction of the shift.
                 if (diff > width * 1.5f)

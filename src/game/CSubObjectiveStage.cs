@@ -73,7 +73,7 @@ namespace game
             _interactableObject.onObjectStageCompleted.AddListener(OnObjectStageCompleted);
             // An explicit marker wins; otherwise an inactive child marker is also accepted,
             // because of the true argument.
-            _objectiveMarker = CustomObjectiveMarker ?? GetComponentInChildren<CObjectiveMarker>(true);
+            _objectiveMarker = CustomObjectiveMarker != null ? CustomObjectiveMarker : GetComponentInChildren<CObjectiveMarker>(true);
         }
 
         private void Start()

@@ -21,8 +21,8 @@ namespace game {
     
     /// <summary>
     /// Copies the mp3 from StreamingAssets/Music only when the target is missing and the source
-    /// exists, yet the "saved" message always shows. AudioSavePath is concatenated directly, so it
-    /// has to end with a separator.
+    /// exists; the "saved" message shows only when the file is there. AudioSavePath is concatenated
+    /// directly, so it has to end with a separator.
     /// </summary>
     public void UploadTrack(MusicTrackItem track) {
       Directory.CreateDirectory(GameController.Instance.AudioSavePath);
@@ -31,7 +31,8 @@ namespace game {
       if (!File.Exists(targetPath) && File.Exists(sourcePath)) {
         File.Copy(sourcePath, targetPath);
       }
-      MessagePanel.ShowMessage(GameController.Instance.GetTextReplaceController().GetTextWithParameter<string>("file_saved_to_folder", GameController.Instance.AudioSavePath));
+      if (File.Exists(targetPath))
+        MessagePanel.ShowMessage(GameController.Instance.GetTextReplaceController().GetTextWithParameter<string>("file_saved_to_folder", GameController.Instance.AudioSavePath));
     }
     
     void Awake() {

@@ -42,12 +42,11 @@ namespace game
 			// home.
 			NanukTimeBar.Paused = true;
 			Nanuk.MoveToForceplace(ForcePlace);
-			// A listener is added on every use, so repeated uses add more listeners.
+			// The listeners of an earlier use are removed first, so each runs once.
+			Nanuk.OnArrivedHomeEvent.RemoveListener(OnNanukArrivedHome);
 			Nanuk.OnArrivedHomeEvent.AddListener(OnNanukArrivedHome);
-			ForcePlace.CurrentStage.interaction.EndInteraction.AddListener(() =>
-			{
-				Nanuk.GoHome();
-			});
+			ForcePlace.CurrentStage.interaction.EndInteraction.RemoveListener(Nanuk.GoHome);
+			ForcePlace.CurrentStage.interaction.EndInteraction.AddListener(Nanuk.GoHome);
 		}
 
 		public void CompleteQuest()
