@@ -66,6 +66,23 @@ namespace Tests
         }
 
         [Fact]
+        public void TheCameraShakesAroundWhereItStandsAndAShakeStartedTwiceStopsWhereItBegan()
+        {
+            using var h = Playing2();
+            var camera = h.Find("Main Camera").transform;
+            var shake = camera.GetComponent<CameraShakeBehavior>();
+            camera.localPosition = new Vector3(3, 2, -50);
+            shake.StartShaking();
+            h.Do("wait 0.1");
+            shake.StartShaking();
+            h.Do("wait 0.1");
+            Assert.True(Vector3.Distance(new Vector3(3, 2, -50), camera.localPosition) < 0.3f);   // within its magnitude, 0.2
+            shake.StopShaking();
+            h.Do("wait 0.1");
+            Assert.Equal(new Vector3(3, 2, -50), camera.localPosition);
+        }
+
+        [Fact]
         public void TheTotemHighlightsAndJumpsUnderThePointerTheAuroraStepsAndTheDialTurnsWithItsCrystal()
         {
             using var h = Playing2();
@@ -139,11 +156,13 @@ namespace Tests
         [InlineData(true, false)]                       // the other winding is turned round first
         [InlineData(false, true)]
         [InlineData(true, true)]
-        public void EarClippingCoversAConcavePolygonWithNMinusTwoTriangles(bool reversed, bool darkness)
+        [InlineData(false, false, true)]                // the first corner's triangle has an upright edge
+        [InlineData(false, true, true)]
+        public void EarClippingCoversAConcavePolygonWithNMinusTwoTriangles(bool reversed, bool darkness, bool upright = false)
         {
             using var h = Playing2();
             // A deep notch: the first corner's triangle holds the notch, so it is not an ear.
-            var polygon = new[] { new Vector2(-2, -1), new Vector2(2, -1.1f), new Vector2(2.1f, 1), new Vector2(0, -0.5f), new Vector2(-2.2f, 1) };
+            var polygon = new[] { new Vector2(-2, -1), new Vector2(2, -1.1f), new Vector2(2.1f, 1), new Vector2(0, -0.5f), new Vector2(upright ? -2 : -2.2f, 1) };
             if (reversed)
                 polygon = polygon.Reverse().ToArray();
             var go = new GameObject("shape");

@@ -314,9 +314,12 @@ namespace Tests
         [InlineData(LEFT, LEFT, "light_bridge")]      // the first state matches before the second
         [InlineData(LEFT, RIGHT, "crystal_glow")]
         [InlineData(RIGHT, LEFT, null)]                // the state without conditions: nothing shown
-        public void TheCrystalsSwitchToTheFirstStateThatMatches(Crystal.CrystalStates a, Crystal.CrystalStates b, string shown)
+        [InlineData(RIGHT, LEFT, null, true)]          // no state matches: nothing shown either
+        public void TheCrystalsSwitchToTheFirstStateThatMatches(Crystal.CrystalStates a, Crystal.CrystalStates b, string shown, bool noEmptyState = false)
         {
             using var h = Playing2();
+            if (noEmptyState)
+                h.Get<CrystalsStateMachine>("crystals").States.RemoveAt(2);
             var star = AwardsTests.Received();
             void Turn(string crystal, Crystal.CrystalStates state)
             {

@@ -103,6 +103,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AWaitStartedAfterACharacterStopsRunsItsAction()
+        {
+            using var h = Playing();
+            var hero = CUnitController.Instance.GetHero(E_PEOPLE_TYPE.E_HERO_BIG);
+            hero.SetDanceState();                                                     // stops its moving
+            var done = false;
+            typeof(CMovingCharacter).GetMethod("AwaitWaitThenExec", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(hero, new object[] { 0.5f, (System.Action)(() => done = true) });
+            Assert.True(h.Until(() => done, 1));
+        }
+
+        [Fact]
+        public void AnImagePivotedOnItsCornerKeepsItsPlace()
+        {
+            using var h = Playing();
+            var image = Build.SpriteObj("image", Build.Obj("corner").transform, "corner", new Vector3(1, 1));
+            image.sprite = Sprite.Create(new Texture2D(4, 4), new UnityEngine.Rect(0, 0, 4, 4), Vector2.zero);
+            image.material = new Material { name = "hit_material" };
+            image.gameObject.AddComponent<HitImage>();
+            Assert.True(Vector3.Distance(new Vector3(1, 1), image.transform.position) < 0.01f);
+        }
+
+        [Fact]
         public void AStageSubObjectiveCountsOnlyItsStageAndUndoingShowsItsMarkerAgain()
         {
             using var h = Playing();

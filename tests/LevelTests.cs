@@ -139,6 +139,11 @@ namespace Tests
             h.Do("hover quarry");
             Assert.False(h.Find("bubble/need").activeSelf);
             Assert.Equal(new[] { "10", "5" }, new[] { "count_1", "count_2" }.Select(c => h.Get<Text>("bubble/income/" + c).text));
+
+            // A timer entry before the workers shows no portrait of its own.
+            CLevelController.Instance.Bubble.ShowBubble(new BubbleInfo("quarry", Vector2.zero, _hero: new[] { E_PEOPLE_TYPE.E_TIME, E_PEOPLE_TYPE.E_WORKER }.ToList()));
+            Assert.Equal("portrait_worker", h.Get<Image>("bubble/workers/worker_1").sprite.name);
+            Assert.False(h.Find("bubble/workers/worker_2").activeSelf);
         }
 
         [Fact]

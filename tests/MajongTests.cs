@@ -71,7 +71,9 @@ namespace Tests
             Assert.Contains("Chip_1_1/selection (-1.35, 0.65, 0) sprite=chip_selection color=(1, 0.29, 0.29)", h.Do("show Layer_0/Chip_1_1/selection"));
             var first = Chips().First(c => c.IsActive);
             var other = Chips().First(c => c.IsActive && c.Type != first.Type);
-            h.Do("click " + PathOf(first), "wait 0.1", "click " + PathOf(other), "wait 0.1");
+            h.Do("click " + PathOf(first));
+            Assert.Equal(0.4f, first.SelectionImage.color.a, 3);                      // fading in over 0.05 s
+            h.Do("wait 0.1", "click " + PathOf(other), "wait 0.1");
             Assert.Equal((0f, 1f), (first.SelectionImage.color.a, other.SelectionImage.color.a));
             Assert.All(Chips(), c => Assert.Equal(c.Layer == 1 ? Color.white : new Color(170 / 255f, 170 / 255f, 130 / 255f), c.ChipImage.color));
 

@@ -142,7 +142,8 @@ namespace game
 
         private void SetPictures()
         {
-            var lenght = bubbleInfo.heroes?.FindAll(h => h != E_PEOPLE_TYPE.E_NONE && h != E_PEOPLE_TYPE.E_TIME).ToList().Count;
+            var heroes = bubbleInfo.heroes?.FindAll(h => h != E_PEOPLE_TYPE.E_NONE && h != E_PEOPLE_TYPE.E_TIME);
+            var lenght = heroes?.Count;
             // A null or empty worker list hides the portrait strip.
             if (lenght == null || (lenght == 0 && lenght != null))
             {
@@ -154,10 +155,10 @@ namespace game
             foreach (Transform t in Pictures.transform)
             {
                 // Turns on the first lenght portraits and hides the rest; the index is taken from
-                // the unfiltered heroes list.
+                // the filtered heroes list.
                 if (lenght >= count)
                 {
-                    t.gameObject.GetComponent<Image>().sprite = PeopleTypeToSprite[(int) bubbleInfo.heroes[count - 1]];
+                    t.gameObject.GetComponent<Image>().sprite = PeopleTypeToSprite[(int) heroes[count - 1]];
                     t.gameObject.SetActive(true);
                     count++;
                 }

@@ -251,6 +251,7 @@ namespace game
         protected virtual void StopMoving()
         {
             _asyncTasksCancellationTokenSource?.Cancel();
+            _asyncTasksCancellationTokenSource = new CancellationTokenSource();
             
             StateMachine.Play(Idle);
         }
@@ -299,6 +300,8 @@ namespace game
 
             // One frame passes after the StartMoving trigger before the position changes.
             await new WaitForUpdate();
+            if (t.IsCancellationRequested)
+                return;
 
             var elapsedTime = 0f;
 

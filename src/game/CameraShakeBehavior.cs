@@ -4,8 +4,7 @@ using UnityEngine;
 namespace game
 {
     /// <summary>
-    /// Shakes the local position randomly within the Magnitude range around the origin, not around
-    /// the stored position.
+    /// Shakes the local position randomly within the Magnitude range around the stored position.
     /// </summary>
     public class CameraShakeBehavior : MonoBehaviour
     {
@@ -15,11 +14,12 @@ namespace game
         private Vector3 _originalPos;
 
         /// <summary>
-        /// Calling this twice starts a second coroutine and loses the handle to the first one,
-        /// which then keeps running.
+        /// Calling this again first stops the shake it started and puts the position back.
         /// </summary>
         public void StartShaking()
         {
+            if (_cameraShakeCoroutine != null)
+                StopShaking();
             _originalPos = transform.localPosition;
             _cameraShakeCoroutine = StartCoroutine(CameraShake());
         }
@@ -37,7 +37,7 @@ namespace game
             {
                 float magnitudeX = UnityEngine.Random.Range(-1f, 1f) * Magnitude;
                 float magnitudeY = UnityEngine.Random.Range(-1f, 1f) * Magnitude;
-                transform.localPosition = new Vector3(magnitudeX, magnitudeY, _originalPos.z);
+                transform.localPosition = new Vector3(_originalPos.x + magnitudeX, _originalPos.y + magnitudeY, _originalPos.z);
                 yield return null;
             }
 

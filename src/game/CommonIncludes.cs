@@ -316,7 +316,7 @@ namespace game
             {
                 // Uses unscaled time so it keeps running while Time.timeScale is 0. The final call
                 // always sets endValue exactly.
-                func(Mathf.Lerp(startValue, endValue, time));
+                func(Mathf.Lerp(startValue, endValue, time / forTime));
                 yield return null;
                 time += Time.unscaledDeltaTime;
             }

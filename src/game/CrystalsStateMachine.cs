@@ -65,9 +65,9 @@ namespace game
             // left out of the new state end up hidden.
             ManagedObjects.ForEach(o => o.SetActive(false));
             
-            _currentState.ActiveGameObjects.ForEach(o => o.SetActive(true));
+            _currentState?.ActiveGameObjects.ForEach(o => o.SetActive(true));
             
-            _currentState.OnStateActivated.Invoke();
+            _currentState?.OnStateActivated.Invoke();
         }
     }
 }

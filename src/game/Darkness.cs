@@ -180,7 +180,7 @@ namespace game
 			
 			if( 0 <= u && u <= 1)
 			{
-				float vv = (v2.x - u * v1.x) / v0.x;
+				float vv = (v1.x * v2.y - v2.x * v1.y) / uv;
 				if( 0 <= vv && u + vv <= 1)
 					return true;
 			}

@@ -213,7 +213,9 @@ namespace game
             
             position += new Vector3(sprite.rect.size.x % 2.5f, sprite.rect.size.y % 2.5f);
 
-            position += new Vector3(sprite.rect.size.x % sprite.pivot.x, sprite.rect.size.y % sprite.pivot.y);
+            // A pivot on the left or bottom edge adds nothing, the limit of the remainder there.
+            position += new Vector3(sprite.pivot.x == 0 ? 0 : sprite.rect.size.x % sprite.pivot.x,
+                sprite.pivot.y == 0 ? 0 : sprite.rect.size.y % sprite.pivot.y);
 
             Vector3 diff = position - new Vector3(Mathf.Round(position.x), Mathf.Round(position.y), position.z);
             diff /= sprite.pixelsPerUnit;

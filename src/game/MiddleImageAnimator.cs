@@ -42,8 +42,9 @@ namespace game
 			int rotation = Shader.PropertyToID("_R");
 			int color = Shader.PropertyToID("_TintColor");
 			Material mat = GetComponent<SpriteRenderer>().material;
-			// This reads the raw quaternion z component, not an angle in degrees or radians.
-			float startR = transform.rotation.z;
+			// The start angle in degrees, in the same -180..180 range as rZ below.
+			float startR = transform.rotation.eulerAngles.z;
+			startR = startR > 180f ? startR - 360f : startR;
 			while (true)
 			{
 				// Makes a triangle wave with a 7 second period: percent goes 1 to 0 and back to 1,

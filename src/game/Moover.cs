@@ -52,7 +52,7 @@ namespace game
 			}
 			// The last step can overshoot t = 1, so the end position is set exactly.
 			curentTransform.position = startPosition + Horizontal;
-			curentTransform.rotation = new Quaternion();
+			curentTransform.rotation = Quaternion.identity;
 		}
 
 		public void FlyTo(Transform target)

@@ -151,8 +151,7 @@ namespace game
             float alpha =  (v3.x * v1.y - v1.x * v3.y) / (v2.x * v1.y - v1.x * v2.y);  
             if (!(alpha >= 0 && alpha <= 1))  
                 return false;
-            // Divides by v1.x, so a triangle edge from t1 to t2 with zero x gives infinity or NaN.
-            float beta =  (v3.x - alpha * v2.x) / v1.x;  
+            float beta =  (v2.x * v3.y - v3.x * v2.y) / (v2.x * v1.y - v1.x * v2.y);  
             if (!(beta >= 0 && alpha + beta <= 1))  
                 return false;
             return true;
