@@ -152,6 +152,16 @@ namespace Tests
             Assert.Equal(Color.white, image.color);
         }
 
+        [Fact]
+        public void AwardsShownAgainAfterADifficultyChangeFollowTheProfile()
+        {
+            using var h = Extras();
+            GameController.Instance.GetProfileManager().CurrentProfileDifficulty = DIFFICULTY_NAMES.HARD;   // the awards are reloaded
+            Awards.ReceiveAward(AwardType.IGLOO);
+            h.Do("click Music", "click Awards");
+            Assert.Equal(Color.white, h.Get<Image>("Award(Clone)[" + (Awards.Awards.FindIndex(a => a.Type == AwardType.IGLOO) + 1) + "]/Image").color);
+        }
+
         [Theory]
         [InlineData(AwardType.GHOST_1, "")]
         [InlineData(AwardType.GHOST_30, "1/30")]

@@ -103,6 +103,29 @@ namespace Tests
         }
 
         [Fact]
+        public void ATaskNeedingTwoWorkersOfOneTypeWaitsForTwo()
+        {
+            using var h = Playing();
+            var tree = h.Get<CResource>("tree");
+            tree.Stages[0].RequiredWorkers.Add(tree.Stages[0].RequiredWorkers[0]);
+            h.Do("click quarry", "click tree");
+            Assert.Equal(1, CUnitController.Instance.GetWorkers().Count(w => w.hero_type == E_PEOPLE_TYPE.E_WORKER && w.IsFreeState())); // one is not two
+            Assert.True(h.Until(() => tree.CurrentStage == tree.Stages[1], 15));
+        }
+
+        [Fact]
+        public void AResetStopsTheWorkUnderWay()
+        {
+            using var h = Playing();
+            var farm = h.Get<CBuilding>("farm");
+            h.Do("click farm");
+            Assert.True(h.Until(() => farm.InteractionDisabled));                      // at work
+            farm.ResetObject();
+            h.Do("wait 3");
+            Assert.Equal("build", farm.CurrentStage.StageName);
+        }
+
+        [Fact]
         public void AStageSubObjectiveCountsOnlyItsStageAndUndoingShowsItsMarkerAgain()
         {
             using var h = Playing();

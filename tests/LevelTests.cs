@@ -253,6 +253,10 @@ namespace Tests
             Assert.Equal("1", h.Get<Text>("inventory_panel/slot_1/count").text);
             Assert.True(h.Find("inventory_panel/slot_1").activeSelf);
             Assert.False(h.Get<CChoiceObject>("altar").InteractionDisabled);            // the other choice is still open
+            h.Find("inventory").SetActive(false);
+            h.Find("inventory").SetActive(true);                                        // the strip hidden and shown keeps it
+            Assert.Equal("1", h.Get<Text>("inventory_panel/slot_1/count").text);
+            Assert.True(h.Find("inventory_panel/slot_1").activeSelf);
         }
 
         [Fact]
@@ -292,6 +296,7 @@ namespace Tests
         public void TheTriggerObjectCallsItsEventWhenItsWorkerArrivesAndLetsHimGo()
         {
             using var h = Playing();
+            h.Do("click signal_fire");                                                   // a second click sends no second worker
             Work(h, "signal_fire");
             Assert.True(CObjectivesController.Instance.GetObjectiveByIndex(2).IsCompleted);
             Assert.True(h.Get<CTriggerInteractable>("signal_fire").InteractionDisabled);

@@ -114,6 +114,12 @@ namespace Tests
             var name = GameController.Instance.GetProfileManager().CurrentProfileName;
             Assert.False(string.IsNullOrEmpty(name));
             Assert.Contains(name, h.Get<Text>("ProfileName").text);
+            var old = h.Get<Text>("ProfileName");
+            h.Do("scene MainMenuScene", "wait 0.1");
+            old.text = "";
+            GameController.Instance.GetProfileManager().OnUserProfileChanged.Invoke();
+            Assert.Equal("", old.text);                     // the menu left behind no longer follows the profile
+            Assert.Contains(name, h.Get<Text>("ProfileName").text);
         }
 
         [Fact]

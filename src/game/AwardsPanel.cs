@@ -16,8 +16,8 @@ namespace game
         private void Awake()
         {
             _awardsController = GameController.Instance.GetAwardsController();
-            // Tiles hold the Achievement objects present at this point; ReloadAwards creates new
-            // objects that these tiles do not receive.
+            // ReloadAwards replaces the Achievement objects, keeping their order, so
+            // RefreshAwards hands each tile the current one.
             InitAwards();
         }
 
@@ -38,7 +38,8 @@ namespace game
 
         private void RefreshAwards()
         {
-            _awardObjects.ForEach(a => a.RefreshSelf());
+            for (var i = 0; i < _awardObjects.Count; i++)
+                _awardObjects[i].Init(_awardsController.Awards[i]);
         }
     }
 }

@@ -15,8 +15,8 @@ namespace game
         public CEnemy enemyPrefrab;
         public readonly List<Point> waypoints = new List<Point>();
 
-        [SerializeField] private readonly int maxEnemies = 1;
-        [SerializeField] private readonly float cooldownTime = 3f;
+        [SerializeField] private int maxEnemies = 1;
+        [SerializeField] private float cooldownTime = 3f;
         private readonly List<CEnemy> enemies = new List<CEnemy>();
         private Graph graph;
 

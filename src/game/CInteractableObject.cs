@@ -148,7 +148,7 @@ namespace game
         public override void HandleInteraction()
         {
             // Ignores clicks while workers are already assigned or the object is busy or finished.
-            if (IsWorkTarget || InteractionDisabled) return;
+            if (IsWorkTarget || InteractionDisabled || CurrentStage == null) return;
 
             // A stage with a special requirement sprite is always refused here, just as a lack of
             // resources is.
@@ -183,7 +183,7 @@ namespace game
             if (!IsWorkTarget) return;
 
             // Refunds the price paid in HandleInteraction. IsWorkTarget guarantees that a payment
-            // happened.
+            // happened, except on a CTriggerInteractable, which never charges its stage's price.
             CLevelController.Instance.AddResource(CurrentStage.Price.Resources);
             
             CUnitController.Instance.RemoveWorkerTarget(this);
@@ -200,6 +200,8 @@ namespace game
             HideCheckMarker();
             
             StopAllCoroutines();
+            // StopAllCoroutines does not reach the work timer, which is not a coroutine.
+            _workCancellationTokenSource?.Cancel();
             ResetArrivedWorkers();
             CurrentStageIndex = stageIndex;
             InteractionDisabled = false;
@@ -261,7 +263,10 @@ namespace game
             }
 
             CurrentStage.interaction.StartInteraction.Invoke(CurrentStage.WorkTime);
+            _workCancellationTokenSource = new CancellationTokenSource();
             await new WaitForSeconds(CurrentStage.WorkTime);
+            if (_workCancellationTokenSource.IsCancellationRequested)
+                return;
             FinishWorking();
         }
 

@@ -11,12 +11,15 @@ namespace game
         public UnityEvent OnArrival = new UnityEvent();
 
         /// <summary>
-        /// Asks the unit controller to send one worker of each type the current stage requires.
+        /// Asks the unit controller to send one worker of each type the current stage requires,
+        /// once until the work is finished or cancelled; clicks on a finished trigger are ignored.
         /// </summary>
         public override void HandleInteraction()
         {
+            if (IsWorkTarget || CurrentStage == null) return;
             var workersTypes = CurrentStage.RequiredWorkers.Select(rw=>rw.workerType).ToList();
             CUnitController.Instance.AddWorkerTarget(this, workersTypes);
+            IsWorkTarget = true;
         }
 
         /// <summary>

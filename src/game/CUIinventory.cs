@@ -17,6 +17,9 @@ namespace game
         private void OnEnable()
         {
             Instance = this;
+            // The slots are built once, so the items shown survive the strip being hidden.
+            if (_inventoryUiList != null)
+                return;
 
             // All children but the last two become slots, so slot objects must come first in the
             // hierarchy.

@@ -238,11 +238,11 @@ namespace game
                 var workerTarget = _workerTargets[p];
                 var workersList = new List<CWorker>();
 
-                // A worker found for one type is not reserved, so two entries of the same type in
-                // one task can return the same worker.
+                // A worker found for one type is left out of the search for the next, so two
+                // entries of the same type in one task need two workers.
                 workerTarget.RequiredWorkerTypes.ForEach(type =>
                 {
-                    var worker = GetFreeHero(type, workerTarget.TargetObject.PlacePos);
+                    var worker = GetFreeHero(type, workerTarget.TargetObject.PlacePos, workersList);
                     if (worker != null) workersList.Add(worker);
                 });
 
@@ -252,15 +252,16 @@ namespace game
                 {
                     workersList.ForEach(worker => worker.AddTarget(workerTarget.TargetObject));
                     _workerTargets.Remove(workerTarget);
+                    p--;
                 }
             }
 
             RefreshWorkerIcons();
         }
 
-        private CWorker GetFreeHero(E_PEOPLE_TYPE type, Point targetPoint)
+        private CWorker GetFreeHero(E_PEOPLE_TYPE type, Point targetPoint, List<CWorker> taken)
         {
-            var freeHeroes = _workers.FindAll(worker => worker.IsFreeState() && CommonIncludes.IsPeopleTypesEqual(type , worker.hero_type));
+            var freeHeroes = _workers.FindAll(worker => worker.IsFreeState() && !taken.Contains(worker) && CommonIncludes.IsPeopleTypesEqual(type , worker.hero_type));
             // With zero or one candidate, no graph search is needed.
             if (freeHeroes.Count < 2)
             {

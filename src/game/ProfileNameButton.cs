@@ -11,7 +11,7 @@ namespace game {
       _text =  GetComponent<Text>();
       _textReplaceController = GameController.Instance.GetTextReplaceController();
       _profileManager = GameController.Instance.GetProfileManager();
-      // Keeps the welcome text in step with profile switches. The listener is never removed.
+      // Keeps the welcome text in step with profile switches until OnDestroy removes the listener.
       _profileManager.OnUserProfileChanged.AddListener(OnUserProfileChanged);
     }
 
@@ -20,6 +20,9 @@ namespace game {
     /// </summary>
     void Start(){
       _text.text = _textReplaceController.GetTextWithParameter<string>("MainMenu_WelcomeTxt", _profileManager.CurrentProfileName);
+    }
+    void OnDestroy() {
+      _profileManager.OnUserProfileChanged.RemoveListener(OnUserProfileChanged);
     }
     void OnUserProfileChanged() {
       _text.text = _textReplaceController.GetTextWithParameter<string>("MainMenu_WelcomeTxt", _profileManager.CurrentProfileName);
