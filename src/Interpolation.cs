@@ -69,8 +69,8 @@ public class Interpolation : MonoBehaviour
         {
 
             float curLength = (dots[1] - dots[0]).magnitude;
-            float lengthCord = oldLength + curLength;
-            Vector3 directionDot = dots[2] - dots[dots.Length - 2];
+            float lengthCord = (oldLength + curLength) * 2;
+            Vector3 directionDot = dots[1] - dots[dots.Length - 2];
 
             AllDots[AllDots.Length - 2] = dots[0] - (oldLength / lengthCord) * directionDot;
             AllDots[1] = dots[0] + (curLength / lengthCord) * directionDot;

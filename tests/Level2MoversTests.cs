@@ -192,6 +192,20 @@ namespace Tests
             Assert.Equal(flies, path.isActiv);
         }
 
+        [Fact]
+        public void InterpolationRoundsEachCornerOfAClosedSquareAlike()
+        {
+            using var h = new PlayHarness("MainMenuScene");
+            var path = new GameObject("path").AddComponent<Interpolation>();
+            var square = new[] { new Vector3(0, 0), new Vector3(1, 0), new Vector3(1, 1), new Vector3(0, 1), new Vector3(0, 0) };
+            Assert.True(path.StartInterpolating(square, new[] { 1f, 1f, 1f, 1f }));
+            var seen = new System.Collections.Generic.List<Vector3>();
+            for (h.Do("wait 0.02"); path.isActiv && seen.Count < 1000; h.Do("wait 0.02"))
+                seen.Add(path.CurentPosition);
+            Assert.Equal(1 - seen.Max(p => p.x), seen.Min(p => p.x), 0.02f);   // the seam at (0, 0) too
+            Assert.Equal(1 - seen.Max(p => p.y), seen.Min(p => p.y), 0.02f);
+        }
+
         [Theory]
         [InlineData("MoveTo")]
         [InlineData("FlyTo")]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using game;
 using Majong;
 using Play;
@@ -151,6 +152,31 @@ namespace Tests
             Assert.NotNull(FreePair());
             Assert.All(rest, c => Assert.Equal(before[c].position, c.transform.position));
             Assert.Equal(before.Values.Select(v => v.Type).OrderBy(t => t), rest.Select(c => c.Type).OrderBy(t => t));
+        }
+
+        [Fact]
+        public void ALoneFreeChipMovesToAnEmptyBottomCellWhereItPairsWithTheChipItCovered()
+        {
+            // A layout whose upper chip lies on one lower chip only, beside a free pair.
+            var layers = (string[][])typeof(MiniGameScenes).GetField("MajongLayers", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var shipped = layers.ToArray();
+            (layers[0], layers[1]) = (new[] { ".91.1." }, new[] { "9....." });
+            try
+            {
+                using var h = Started();
+                var upper = h.Get<MajongChip>("Layer_1/Chip_0_0");
+                h.Do("click Layer_0/Chip_0_2", "click Layer_0/Chip_0_4", "wait 2");   // then only the upper chip is free
+                Assert.False(upper.gameObject.activeSelf);                           // it fell away
+                var pair = new[] { h.Get<MajongChip>("Layer_0/Chip_0_1"), h.Get<MajongChip>("Layer_0/Chip_0_0") };
+                Assert.All(pair, c => Assert.Equal((9, Color.white, true), (c.Type, c.ChipImage.color, c.IsActive)));
+                Assert.Contains("Chip_0_0 (-2.25, 0, 0) sprite=chip_9\n", h.Do("show Layer_0/Chip_0_0"));
+                h.Do("click Layer_0/Chip_0_1", "click Layer_0/Chip_0_0", "wait 1.1");
+                Assert.True(h.Find("level_result").activeSelf);
+            }
+            finally
+            {
+                shipped.CopyTo(layers, 0);
+            }
         }
 
         [Fact]

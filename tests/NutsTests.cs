@@ -65,9 +65,9 @@ namespace Tests
             Assert.True(controller.TimeOnLevel > 90);                 // good nuts added time
             Assert.InRange(h.Get<Image>("timeline").fillAmount, 0, 0.01f);
             var score = int.Parse(Score(h));
-            var medal = score >= 18 ? 3 : score >= 14 ? 2 : 1;
+            var medal = score >= 18 ? 3 : score >= 14 ? 2 : score >= 10 ? 1 : 0;
             Assert.Equal("Nuts caught: " + score, h.Get<Text>("level_result/time").text);
-            Assert.Equal(medal, Profile.GetLevelMedal(201));
+            Assert.Equal(System.Math.Max(medal, 1), Profile.GetLevelMedal(201));     // finishing keeps one at least
             Assert.InRange(ripening.First().time, 4.9f, 5.2f);        // ripening speeds up every 30 s
             Assert.InRange(ripening.Last(r => r.start > 62).time, 3.9f, 4.2f);
 
@@ -132,11 +132,12 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData(9, 1)]
+        [InlineData(9, 0)]
+        [InlineData(10, 1)]
         [InlineData(14, 2)]
         [InlineData(17, 2)]
         [InlineData(18, 3)]
-        public void RuleTheMedalIsGoldFrom18SilverFrom14ElseBronze(int score, int medal)
+        public void RuleTheMedalIsGoldFrom18SilverFrom14BronzeFrom10(int score, int medal)
         {
             using var h = Loaded();
             GameController.Instance.CurrentLevelNumber = 201;
@@ -148,7 +149,7 @@ namespace Tests
             Assert.Equal("Nuts caught: " + score, h.Get<Text>("level_result/time").text);
             var medals = h.Find("level_result/medals").GetComponentsInChildren<Image>();
             Assert.Equal(medal, medals.Count(m => m.color.a == 1));
-            Assert.Equal(medal, Profile.GetLevelMedal(201));
+            Assert.Equal(System.Math.Max(medal, 1), Profile.GetLevelMedal(201));
         }
 
         [Theory]
@@ -190,6 +191,32 @@ namespace Tests
             Assert.Equal(owl, h.Find("Owl").activeSelf);
             Assert.Equal((3 - lost, score), (Hearts(h), Score(h)));
             Assert.Equal(90 + (caught && type == Nut.Types.GOOD ? controller.GoodNutTimeBonus : 0), controller.TimeOnLevel);
+        }
+
+        [Fact]
+        public void TwoNutsCrushedTogetherOnTheLastLifeEndTheGame()
+        {
+            using var h = Loaded();
+            var controller = Controller(h);
+            controller.OwlProbability = 0;
+            var common = controller.CommonNutPrefab;
+            foreach (var generator in Object.FindObjectsOfType<NutGenerator>())
+                generator.Init(new NutGenerator.NutGeneratorConfig { CommonNut = common, GoodNut = common, BadNut = common, RipeTime = 5 });
+            h.Do("click start_panel/close", "click dialog/next");
+            for (var round = 0; round < 2; round++)                    // three lives, then one
+            {
+                Nut[] Growing() => Object.FindObjectsOfType<Nut>().Where(n => n.CurrentStage < Nut.Stages.RIPE).ToArray();
+                Assert.True(h.Until(() => Growing().Length == 2));
+                var nuts = Growing();
+                for (var i = 0; i < 2; i++)                             // away from the squirrel, falling together
+                {
+                    nuts[i].transform.position = new Vector3(7 + i, 3, 0);
+                    while (nuts[i].CurrentStage != Nut.Stages.FALLING)
+                        nuts[i].NextStage();
+                }
+                h.Do("wait 2.2");
+            }
+            Assert.True(h.Find("level_result").activeSelf);
         }
 
         [Fact]

@@ -190,15 +190,20 @@ namespace Majong {
             }
             // A lone free chip cannot be paired, so it is removed and its sprite goes to the first
             // inactive, not-completed chip on the bottom layer. That chip becomes part of the
-            // board, and the free and blocked lists are rebuilt.
+            // board, and the free and blocked lists are rebuilt without the removed chip; the new
+            // chip starts only on the next frame, so it is swapped from the next shuffle on.
             if (activeList.Count == 1) {
                 activeList[0].SetCompleted();
-                var comps = new List<MajongChip>(Layers[0].transform.GetComponentsInChildren<MajongChip>());
+                _layersSize[activeList[0].Layer]--;
+                var comps = new List<MajongChip>(Layers[0].transform.GetComponentsInChildren<MajongChip>(true));
                 var chip = comps.Find(c => !c.gameObject.activeSelf && !c.IsCompleted);
-                chip.ChangeTypeS(activeList[0].GetTypeS());
+                // Its Start reads the type from the sprite.
+                chip.ChipImage.sprite = activeList[0].GetTypeS();
+                chip.Controller = this;
                 chip.gameObject.SetActive(true);
                 _allChips.Remove(activeList[0]);
                 _allChips.Add(chip);
+                notCompletedChips.Remove(activeList[0]);
                 activeList.Clear();
                 inactiveList.Clear();
                 _allChips.ForEach((c) => { c.UpdateLayerColor(_currentLayer); });
@@ -244,7 +249,7 @@ namespace Majong {
             // The remaining chips are swapped in random pairs; with an odd count the last chip is
             // left unchanged.
             inactiveList.AddRange(activeList);
-            while (inactiveList.Count > 0) {
+            while (inactiveList.Count > 1) {
                 int first = 0;
                 int second = UnityEngine.Random.Range(1, inactiveList.Count);
                 SwapChips(inactiveList[first], inactiveList[second]);

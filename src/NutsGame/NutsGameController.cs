@@ -165,9 +165,9 @@ namespace NutsGame
             WaitForSeconds waitForSec = new WaitForSeconds(ControlCycleTimeout);
             while(true){
 
-                // Lives are checked for exactly 0. LoseLife skips while the owl is active, so
-                // lives drop by one at a time.
-                if (_gameplayTimePassed >= TimeOnLevel || _currentLives == 0){
+                // Several lives can go within one tick, so any count of 0 or below ends the game.
+                // LoseLife skips while the owl is active.
+                if (_gameplayTimePassed >= TimeOnLevel || _currentLives <= 0){
                     FinishGame();
                     yield break;
                 }
@@ -190,8 +190,8 @@ namespace NutsGame
         }
 
         void FinishGame(){
-            // Any score under silver earns medal 1. The bronze threshold is not consulted.
-            int result = _score >= GoldNutsMedal ? 3 : _score >= SilverNutsMedal ? 2 : 1;
+            // A score under bronze earns no medal.
+            int result = _score >= GoldNutsMedal ? 3 : _score >= SilverNutsMedal ? 2 : _score >= BronzeNutsMedal ? 1 : 0;
             string levelResultText = game.GameController.Instance.GetTextReplaceController().GetTextWithParameter("nuts_game_end_level", _score.ToString());
             _interfaceController.EndLevel(levelResultText, result);
         }
