@@ -41,9 +41,9 @@ public class CreditsPanel : MonoBehaviour
 	    {
 	        // The flag is true when the entry is not a full name, and such entries use the header
 	        // style and spacing.
-	        var isFullName = !IsFullName(allAuthors[i]);
-            yFullTextPosition -= isFullName ? HeaderSpacing : BodySpacing;
-            var textStyle = isFullName ? HeaderText : BodyText;
+	        var isHeader = !IsFullName(allAuthors[i]);
+            yFullTextPosition -= isHeader ? HeaderSpacing : BodySpacing;
+            var textStyle = isHeader ? HeaderText : BodyText;
             var newText = Instantiate(textStyle, textParent);
 	        bodyTextsList.Add(newText);
             // Clones are added in order after the two template texts, so list index i matches
