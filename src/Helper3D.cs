@@ -43,15 +43,15 @@ public class Helper3D : MonoBehaviour {
                 // Renderers whose material name matches one already collected share that material,
                 // so each distinct material is reloaded once and listed under the first model that
                 // used it.
-                Material stud = null;
+                Material sameNameMaterial = null;
                 foreach (var material in allMaterials) {
                     if (material.name != renderer.material.name) {
                         continue;
                     }
-                    stud = material;
+                    sameNameMaterial = material;
                 }
-                if (stud != null) {
-                    renderer.material = stud;
+                if (sameNameMaterial != null) {
+                    renderer.material = sameNameMaterial;
                 }
                 else {
                     modelsMaterials[i].Add(renderer.material);
