@@ -27,11 +27,11 @@ public class Interpolation : MonoBehaviour
         {
             if(x<0.000001f) return false;
         }
-        StartCoroutine(FoolSpline(dots, speeds));
+        StartCoroutine(FullSpline(dots, speeds));
         return true;
     }
 
-    private IEnumerator FoolSpline(Vector3[] dots, float[] speeds)
+    private IEnumerator FullSpline(Vector3[] dots, float[] speeds)
     {
         isActiv = true;
 
