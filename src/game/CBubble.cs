@@ -225,8 +225,8 @@ namespace game
 
             // Clamps x so the bubble stays inside the parent; with a 1920-wide parent and a
             // 400-wide bubble, x stays within ±760.
-            var z = rectTransformScreenSize.x - bubbleRectTransform.sizeDelta.x / 2;
-            bubblePosition.x = Mathf.Clamp(bubblePosition.x, -z, z);
+            var maxX = rectTransformScreenSize.x - bubbleRectTransform.sizeDelta.x / 2;
+            bubblePosition.x = Mathf.Clamp(bubblePosition.x, -maxX, maxX);
             bubbleRectTransform.anchoredPosition = bubblePosition;
         }
 
