@@ -45,7 +45,7 @@ namespace game
             // Only one enemy is alive at a time.
             if (_currentEnemy == null)
             {
-                var enemy = Instantiate(enemyPrefrab, transform.position, Quaternion.identity) as CEnemy;
+                var enemy = Instantiate(enemyPrefrab, transform.position, Quaternion.identity);
                 enemy.Waypoints = Waypoints;
                 _currentEnemy = enemy;
                 
