@@ -23,7 +23,7 @@ namespace game
 		private GameObject _leftPanel;
 		private GameObject _rightPanel;
 
-		private bool _isLeftActive;
+		private bool _isRightActive;
 
 		private Sprite[] _charactersSprites;
 
@@ -53,13 +53,13 @@ namespace game
 			_textRight = _rightPanel.transform.Find("Text").GetComponent<Text>();
 		}
 
-		public void MainStart(Sprite[] persSprites, string stringsKey, bool isLeftActive)
+		public void MainStart(Sprite[] persSprites, string stringsKey, bool isRightActive)
 		{
 			_currentString = 0;
 			_audioSource = _soundManager.AttachSfxAudioSource(gameObject);
 			_charactersSprites = persSprites ?? new Sprite[0];
 			_stringsKey = stringsKey ?? string.Empty;
-			_isLeftActive = isLeftActive;
+			_isRightActive = isRightActive;
 
 			// An empty key or no portraits hides the panel at once and leaves time scale
 			// unchanged.
@@ -96,8 +96,8 @@ namespace game
 		{
 			_soundManager.StartSound(this, _audioSource, WriteClip, 0);
 			// Sides alternate on every line, so the first line appears on the side opposite to
-			// isLeftActive as passed in.
-			_isLeftActive = !_isLeftActive;
+			// isRightActive as passed in.
+			_isRightActive = !_isRightActive;
 
 			_currentString++;
 
@@ -112,18 +112,18 @@ namespace game
 				HidePanel();
 				return;
 			}
-			var txt = _isLeftActive ? _textRight : _textLeft;
+			var txt = _isRightActive ? _textRight : _textLeft;
 			txt.text = TextCuter(text);
 			/*strings keys start from _1 instead of _0 which	
 				used be used to store string sprite*/
 			if (_currentString <= _charactersSprites.Length)
 			{
-				var img = _isLeftActive ? _persRight : _persLeft;
+				var img = _isRightActive ? _persRight : _persLeft;
 				img.sprite = _charactersSprites[_currentString - 1];
 			}
 
-			_rightPanel.SetActive(_isLeftActive);
-			_leftPanel.SetActive(!_isLeftActive);
+			_rightPanel.SetActive(_isRightActive);
+			_leftPanel.SetActive(!_isRightActive);
 
 			// A line of "-" only switches sides and is skipped at once; any other line pauses the
 			// game until HidePanel restores time scale.
