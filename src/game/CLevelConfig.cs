@@ -123,10 +123,10 @@ namespace game
 
             public Skill() { }
 
-            public Skill(E_SKILL_TYPE _skill, int needColla)
+            public Skill(E_SKILL_TYPE _skill, int _needTime)
             {
                 skill = _skill;
-                needTime = needColla;
+                needTime = _needTime;
             }
         }
     }
