@@ -33,7 +33,7 @@ namespace game
             PlayerPrefs.SetInt("UnitySelectMonitor", 0);
             Screen.SetResolution(_fullScreenResolution.width, _fullScreenResolution.height, true);
             StartCoroutine(PlayerPrefsSetFullscreenToFalse());
-	        Screen.sleepTimeout = (int) SleepTimeout.NeverSleep;
+	        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 	    }
 
 	    private void SetWindowMode()
@@ -47,7 +47,7 @@ namespace game
             PlayerPrefs.SetInt("UnitySelectMonitor", 0);
             Screen.SetResolution(_lowResolution.width, _lowResolution.height, false);
 	 
-	        Screen.sleepTimeout = (int) SleepTimeout.SystemSetting;
+	        Screen.sleepTimeout = SleepTimeout.SystemSetting;
 	    }
 
 	    private void ShowWarningPanel()
