@@ -93,7 +93,7 @@ namespace game
                 // The enum value indexes the sprite lists and SkillActiveTime, so all three must
                 // stay in enum order.
                 int imgIndex = (int)skills[i].skill;
-                CSkillButton scb = Instantiate(skillButtonPrefrab) as CSkillButton;
+                CSkillButton scb = Instantiate(skillButtonPrefrab);
                 _skillButtons.Add(scb);
                 scb.name = "BUTTON_" + GetFuncName(skills[i].skill);
                 scb.transform.SetParent(transform, true);
