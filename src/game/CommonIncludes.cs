@@ -372,8 +372,7 @@ namespace game
                 return 0F;
 
             // The clamp keeps Acos defined when rounding pushes the cosine past ±1.
-            float num = (float)Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
-            return Mathf.Acos(num) * 57.29578f;
+            return Mathf.Acos(Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f)) * Mathf.Rad2Deg;
         }
 
         private static float SignedAngle(Vector2 from, Vector2 to)

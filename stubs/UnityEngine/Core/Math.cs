@@ -292,7 +292,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
-        internal const float Rad2Deg = 180f / PI;
+        public const float Rad2Deg = 1F / Deg2Rad;
 
         public static float Abs(float f) => Math.Abs(f);
         public static float Acos(float f) => (float)Math.Acos(f);
