@@ -54,9 +54,9 @@ namespace game
         {
             foreach (var hero in PeoplesType)
             {
-                var currheroHero = CUnitController.Instance.GetHero(hero);
-                currheroHero.transform.Find("image").gameObject.SetActive(visibility);
-                currheroHero.SetVisible(visibility);
+                var currentHero = CUnitController.Instance.GetHero(hero);
+                currentHero.transform.Find("image").gameObject.SetActive(visibility);
+                currentHero.SetVisible(visibility);
             }
         }
     }
