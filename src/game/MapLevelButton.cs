@@ -80,11 +80,11 @@ namespace game {
 
       _button.onClick.AddListener(OnButtonClick);
 
-      bool isPreviousLevelCompleted = MedalType != 0;
+      bool isLevelCompleted = MedalType != 0;
 
       bool isCheats = GameController.Instance.IsMapCheats;
 
-      if(!isPreviousLevelCompleted && !isCheats){
+      if(!isLevelCompleted && !isCheats){
         _button.interactable = false;
       }
 
