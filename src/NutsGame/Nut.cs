@@ -56,8 +56,8 @@ namespace NutsGame {
         public void NextStage()
         {
             // FALLING, the last stage, is terminal; further calls do nothing.
-            var padding = Enum.GetValues(typeof(Stages));
-            if (CurrentStage == (Stages)padding.Length - 1)
+            var stages = Enum.GetValues(typeof(Stages));
+            if (CurrentStage == (Stages)stages.Length - 1)
             {
                 return;
             }
