@@ -136,7 +136,6 @@ namespace game
                 if (ButtonsParams[buttonIndex].oneTimeAction)
                 {
                     _buttons[buttonIndex].interactable = true;
-                    _buttons[buttonIndex].interactable = true;
                 }
             }
             else
