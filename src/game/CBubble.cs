@@ -145,7 +145,7 @@ namespace game
             var heroes = bubbleInfo.heroes?.FindAll(h => h != E_PEOPLE_TYPE.E_NONE && h != E_PEOPLE_TYPE.E_TIME);
             var lenght = heroes?.Count;
             // A null or empty worker list hides the portrait strip.
-            if (lenght == null || (lenght == 0 && lenght != null))
+            if (lenght == null || lenght == 0)
             {
                 Pictures.SetActive(false);
                 return;
