@@ -277,7 +277,7 @@ namespace Majong {
                     }
                 }
             }
-            return false; ;
+            return false;
         }
 
         public void ContinueToMapScene() {
