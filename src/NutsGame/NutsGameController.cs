@@ -52,7 +52,7 @@ namespace NutsGame
         #region Algorithm params
 
         /// <summary>
-        /// Never assigned in the shown code, so it stays at the float default when the chance is
+        /// Never assigned, so it stays at the float default when the chance is
         /// reset.
         /// </summary>
         private float _initialNutCreationChance;
